@@ -1,0 +1,38 @@
+using UnityEngine;
+
+    /// <summary>
+    /// Entry in the camera registry. PlayerCanUse marks whether the player can cycle to this
+    /// camera.
+    /// </summary>
+    public class CameraContainer
+    {
+
+        public CameraContainer(Object obj, CameraBase camera, string name, bool playerCanUse)
+        {
+            Owner = obj;
+            Camera = camera;
+            Name = name;
+            PlayerCanUse = playerCanUse;
+
+        }
+
+        public Object Owner
+        {
+            get; set;
+        }
+
+        public CameraBase Camera
+        {
+            get; set;
+        }
+
+        public string Name
+        {
+            get; set;
+        }
+
+        public bool PlayerCanUse
+        {
+            get; set;
+        }
+    }

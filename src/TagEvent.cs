@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TagEvent : MonoBehaviour
+{
+    public GameEntities.EventInfoType eventType;
+}

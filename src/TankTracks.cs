@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class TankTracks : MonoBehaviour
+{
+    public MeshRenderer tracks;
+    Rigidbody body;
+    Vector2 position;
+
+    void Update()
+    {
+        if (body == null)
+        {
+            body = GetComponent<Rigidbody>();
+        }
+
+        if (body != null)
+        {
+            float distance = transform.InverseTransformDirection(body.velocity).z;
+
+            position.x += distance * 0.025f * Time.deltaTime;
+
+            tracks.material.SetTextureOffset("_MainTex", position);
+        }
+    }
+}

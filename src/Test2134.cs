@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Test2134 : MonoBehaviour 
+{
+	public void Awake()
+	{
+
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TestDrag : MonoBehaviour 
+{
+
+}
+
+public class HandleRace : IState
+{
+	public HandleRace()
+	{
+
+	}
+}

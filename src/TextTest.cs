@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class TextTest : MonoBehaviour
+{
+    public TextMesh mesh;
+	void Start ()
+    {
+        SmartWatch.Start();
+
+        for (int i = 0; i < 10000; ++i)
+        {
+            mesh.text = i.ToString();
+        }
+
+        SmartWatch.Stop();
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class TrickBase
+{
+    public virtual void Update(TrickMachine m) { }
+}
