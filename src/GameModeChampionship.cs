@@ -100,11 +100,11 @@ public class GameModeChampionship : GameModeBase
             // passed on to the race.
             if (events[results.nextEvent].type == EventInfoType.Drag)
             {
-                GameModeMachine.Instance.Mode = new GameModeDrag(events[results.nextEvent].level, results);
+                GameModeMachine.Instance.Mode = new GameModeDrag(events[results.nextEvent].level, results, false);
             }
             else
             {
-                GameModeMachine.Instance.Mode = new GameModeFreestyle(events[results.nextEvent].level, results);
+                GameModeMachine.Instance.Mode = new GameModeFreestyle(events[results.nextEvent].level, results, false);
             }
         }
     }
@@ -119,11 +119,11 @@ public class GameModeChampionship : GameModeBase
             SoundManager.Play("TAP");
             if (events[results.nextEvent].type == EventInfoType.Drag)
             {
-                GameModeMachine.Instance.Mode = new GameModeDrag(events[results.nextEvent].level, results);
+                GameModeMachine.Instance.Mode = new GameModeDrag(events[results.nextEvent].level, results, false);
             }
             else
             {
-                GameModeMachine.Instance.Mode = new GameModeFreestyle(events[results.nextEvent].level, results);
+                GameModeMachine.Instance.Mode = new GameModeFreestyle(events[results.nextEvent].level, results, false);
             }
         }
     }

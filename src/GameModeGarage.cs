@@ -345,7 +345,7 @@ public class GameModeFreestyle : GameModeBase {
 			timer.Visibility = false;
 			UIButtonDrive.Instance.Visibility = false;
 			UITrick.Instance.EndScore();
-			UIScreenshot.Create(OnScreenshotDone, UITrick.Instance);
+			UIScreenshot.Create(OnScreenshotDone, new Menu[] { UITrick.Instance });
         }
     }
 

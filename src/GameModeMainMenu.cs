@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using GameEntities;
 
 public class GameModeMainMenu : GameModeBase
@@ -281,7 +282,7 @@ public class GameModeMainMenu : GameModeBase
         MainMenu.Instance.btnLeaderboard.gameObject.SetActive(false);
         MainMenu.Instance.btnAchievements.gameObject.SetActive(false);
 
-        championshipPivot = (CameraPivotChampionship)FindObjectOfType(typeof(CameraPivotChampionship));
+        championshipPivot = (CameraPivotChampionship)Object.FindObjectOfType(typeof(CameraPivotChampionship));
 
         MainMenu.Instance.camLight.transform.rotation = Quaternion.Euler(86, 0, 0);
 

@@ -28,7 +28,7 @@ public abstract class Store
 	public static string[] productIdentifiers;
 	protected static StoreResultCallback purchaseCallback;
 
-	public enum StoreResultEnum { Success, Failed, Cancelled }
+	public enum StoreResultEnum { Success, Failed, Cancelled, Verified = Success }
 	public delegate void StoreResultCallback(StoreResultEnum evt, GenericStoreTransaction transaction);
 	public static Queue<GoogleMobileAds.Api.IInAppPurchaseResult> ToProcess = new Queue<GoogleMobileAds.Api.IInAppPurchaseResult>();
 
@@ -428,7 +428,7 @@ public abstract class Store
 	protected bool UnlockEverything()
 	{
 		DebugHelper.StoreLog("UnlockEverything ");
-		Database.SetIAPAvailable(PRODUCT_ID.UNLOCK_EVERYTHING);
+		Database.SetIAPAvailable((int)PRODUCT_ID.UNLOCK_EVERYTHING);
 
 		GameEntities.TruckInfo[] trucks;
 		Database.Trucks(out trucks);
@@ -441,17 +441,17 @@ public abstract class Store
 
 		foreach(GameEntities.TruckInfo truck in trucks)
 		{
-			Database.SetUnlockedTruckSkipHorsePower(truck.OID, PRODUCT_ID.UNLOCK_EVERYTHING);
+			Database.SetUnlockedTruckSkipHorsePower(truck.OID, (int)PRODUCT_ID.UNLOCK_EVERYTHING);
 			
 			foreach(GameEntities.UpgradeInfo upgrade in upgrades)
 			{
-				Database.SetUnlockedUpgradeSkipHorsePower(truck.OID, upgrade, PRODUCT_ID.UNLOCK_EVERYTHING);
+				Database.SetUnlockedUpgradeSkipHorsePower(truck.OID, upgrade, (int)PRODUCT_ID.UNLOCK_EVERYTHING);
 			}
 		}
 		
 		foreach(GameEntities.LevelInfo level in levels)
 		{
-			Database.SetUnlockedLevelSkipAchievement(level.OID, PRODUCT_ID.UNLOCK_EVERYTHING);
+			Database.SetUnlockedLevelSkipAchievement(level.OID, (int)PRODUCT_ID.UNLOCK_EVERYTHING);
 		}
 		
 		GameModeMachine.Instance.NativePlatform.UnlockAchievement(Scoring.GetKey("OWN1000"));
@@ -464,14 +464,14 @@ public abstract class Store
 	protected bool UnlockLevels ()
 	{
 		DebugHelper.StoreLog("UnlockLevels()");
-		Database.SetIAPAvailable(PRODUCT_ID.UNLOCK_LEVELS);
+		Database.SetIAPAvailable((int)PRODUCT_ID.UNLOCK_LEVELS);
 		
 		GameEntities.LevelInfo[] levels;
 		Database.Levels(out levels);
 		
 		foreach(GameEntities.LevelInfo level in levels)
 		{
-			Database.SetUnlockedLevel(level.OID, PRODUCT_ID.UNLOCK_LEVELS);
+			Database.SetUnlockedLevel(level.OID, (int)PRODUCT_ID.UNLOCK_LEVELS);
 		}
 		
 		return true;
@@ -480,32 +480,32 @@ public abstract class Store
 	protected bool UnlockTrucks ()
 	{
 		DebugHelper.StoreLog("UnlockTrucks()");
-		Database.SetIAPAvailable(PRODUCT_ID.UNLOCK_TRUCKS);
+		Database.SetIAPAvailable((int)PRODUCT_ID.UNLOCK_TRUCKS);
 		
 		GameEntities.TruckInfo[] trucks;
 		Database.Trucks(out trucks);
-		Database.SetUnlockedTrucks(trucks.Select(t => t.OID).ToArray(), PRODUCT_ID.UNLOCK_TRUCKS);
+		Database.SetUnlockedTrucks(trucks.Select(t => t.OID).ToArray(), (int)PRODUCT_ID.UNLOCK_TRUCKS);
 		return true;
 	}
 
 	protected bool UnlockMultiplier2 ()
 	{
 		DebugHelper.StoreLog("UnlockMultiplier2()");
-		Database.SetIAPAvailable(PRODUCT_ID.MULTIPLIER_2);
+		Database.SetIAPAvailable((int)PRODUCT_ID.MULTIPLIER_2);
 		return true;
 	}
 	
 	protected bool UnlockMultiplier3 ()
 	{
 		DebugHelper.StoreLog("UnlockMultiplier3()");
-		Database.SetIAPAvailable(PRODUCT_ID.MULTIPLIER_3);
+		Database.SetIAPAvailable((int)PRODUCT_ID.MULTIPLIER_3);
 		return true;
 	}
 
 	protected bool UnlockAds ()
 	{
 		DebugHelper.StoreLog("UnlockAds()");
-		Database.SetIAPAvailable(PRODUCT_ID.REMOVE_ADS);
+		Database.SetIAPAvailable((int)PRODUCT_ID.REMOVE_ADS);
 		return true;
 	}
 
@@ -515,14 +515,14 @@ public abstract class Store
 		
 		PRODUCT_ID prodID = (PRODUCT_ID)ProductIdToInt(productID);
 		
-		Database.SetIAPAvailable(prodID);
+		Database.SetIAPAvailable((int)prodID);
 		
 		GameEntities.TruckInfo truck;
 		int truckID;
     	int index = GetProductIndex (productID);
 		Database.TruckIdent(index, out truck);
 		truckID = truck.OID;
-		Database.SetUnlockedTruck(truckID, prodID);
+		Database.SetUnlockedTruck(truckID, (int)prodID);
 		return true;
 	}
 
@@ -530,7 +530,7 @@ public abstract class Store
 	{
 		DebugHelper.StoreLog("UnlockUpgrade: " + productID);
 		PRODUCT_ID prodID = (PRODUCT_ID)ProductIdToInt (productID);
-		Database.SetIAPAvailable(prodID);
+		Database.SetIAPAvailable((int)prodID);
 
     	int truckID;
 		GameEntities.TruckInfo truck;
@@ -541,11 +541,11 @@ public abstract class Store
 		GameEntities.UpgradeInfo[] upgrades;
 		Database.Upgrades(out upgrades);
 
-		Database.SetUnlockedTruck(truckID, prodID);
+		Database.SetUnlockedTruck(truckID, (int)prodID);
 
 		foreach(GameEntities.UpgradeInfo upgrade in upgrades)
 		{
-			Database.SetUnlockedUpgrade(truckID, upgrade, prodID);
+			Database.SetUnlockedUpgrade(truckID, upgrade, (int)prodID);
 		}
 		return true;
 	}

@@ -81,7 +81,7 @@ public class UIChampionship : Menu
 				this.Select(2, this.speed);
 				break;
 			case "championship_4":
-				this.selected.Value = 4;
+				this.selected.Value = 3;
 				this.Select(3, this.speed);
 				break;
 			default:

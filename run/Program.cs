@@ -1,0 +1,85 @@
+// The start: the host's part of the engine. It builds the scene's objects, steps frames and reads
+// typed commands from standard input: wait SECONDS, tap NAME, key KEYCODE, quit.
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+
+static class Program
+{
+	static string shownMode = "";
+
+	static int Main()
+	{
+		var lines = new BlockingCollection<string>();
+		new Thread(() =>
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null) lines.Add(line);
+			lines.CompleteAdding();
+		}) { IsBackground = true }.Start();
+
+		BuildScene();
+
+		// Boot by itself up to the main menu.
+		for (int i = 0; i < 60 * 60 && !Host.QuitRequested; i++)
+		{
+			Step(1);
+			if (GameModeMachine.Instance.Mode is GameModeMainMenu && GameModeMachine.Instance.NextGameMode == null) break;
+		}
+		Step(30);
+
+		foreach (string line in lines.GetConsumingEnumerable())
+		{
+			if (Host.QuitRequested) break;
+			string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0) continue;
+			string arg = parts.Length > 1 ? parts[1].Trim() : "";
+			switch (parts[0])
+			{
+				case "wait":
+					float seconds = float.Parse(arg, CultureInfo.InvariantCulture);
+					for (int f = 0; f < Mathf.RoundToInt(seconds * 60) && !Host.QuitRequested; f++) Step(1);
+					break;
+				case "tap":
+					if (!UIManager.Tap(arg)) Console.WriteLine("(no control named " + arg + ")");
+					Step(2);
+					break;
+				case "key":
+					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+					Step(2);
+					break;
+				case "quit":
+					Host.QuitRequested = true;
+					break;
+				default:
+					Console.WriteLine("(commands: wait SECONDS, tap NAME, key KEYCODE, quit)");
+					break;
+			}
+		}
+		Host.Quit();
+		return 0;
+	}
+
+	static void BuildScene()
+	{
+		new GameObject("UICameraOrtho", typeof(Camera), typeof(UICameraOrtho));
+		new GameObject("GameModeMachine", typeof(GameModeMachine));
+	}
+
+	static void Step(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			Host.Step();
+			GameModeBase mode = GameModeMachine.Instance != null ? GameModeMachine.Instance.Mode : null;
+			string name = mode == null ? "" : mode.GetType().Name;
+			if (name != shownMode)
+			{
+				shownMode = name;
+				Console.WriteLine("== mode: " + name);
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine: the UnityEngine.UI namespace, which the game only imports (a plain Text label is all it holds).
+namespace UnityEngine.UI
+{
+	public class Text : Behaviour
+	{
+		public string text { get; set; } = "";
+		public Color color { get; set; } = Color.white;
+	}
+}
