@@ -65,6 +65,7 @@ static class Program
 	static void BuildScene()
 	{
 		new GameObject("UICameraOrtho", typeof(Camera), typeof(UICameraOrtho));
+		new GameObject("SoundManager", typeof(SoundManager));
 		new GameObject("GameModeMachine", typeof(GameModeMachine));
 	}
 

@@ -16,7 +16,7 @@ public class CameraRotate : CameraBase
 	public float maxDistance = 20f;
 	public float xSpeed = 45f;
 	public float ySpeed = 45f;
-	public float rotateXSpeed = 0f;
+	public float rotateXSpeed = 0.2f;
 	public float rotateYSpeed = 0f;
 	public float idealYAngle = 10f;
 	public bool useIdealYAngle = false;

@@ -93,7 +93,6 @@ public class GameModeGarage : GameModeBase
 	/// </summary>
 	public void InAppPurchased(Store.StoreResultEnum result, GenericStoreTransaction transaction)
 	{
-		Generator.UI.CloseInfo();
 		if (result == Store.StoreResultEnum.Success)
 		{
 			btnUnlock.gameObject.SetActive(false);
@@ -138,9 +137,17 @@ public class GameModeGarage : GameModeBase
 
 	public override void ManualUpdate(GameModeMachine m)
 	{
+		// Escape closes the offer first; the garage is left only with no screen in front.
 		if (PlayerActions.Cancel.WasPressed && !GameModeMachine.Loading)
 		{
-			Back();
+			if (Menu.Front == offer)
+			{
+				offer.Visibility = false;
+			}
+			else if (Menu.Front == null)
+			{
+				Back();
+			}
 		}
 	}
 

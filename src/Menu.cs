@@ -50,7 +50,7 @@ public class Menu : MonoBehaviour
 		set
 		{
 			clickable = value;
-			SetVisibility(visibility);
+			Apply(visibility);
 		}
 	}
 
@@ -160,7 +160,11 @@ public class Menu : MonoBehaviour
 			// A menu brought up by this very Escape press does not take it as well.
 			escapeBlocked = EscapePressed;
 		}
+		Apply(value);
+	}
 
+	void Apply(bool value)
+	{
 		bool shown = value;
 		for (Transform p = transform.parent; p != null; p = p.parent)
 		{

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The five performance settings. Each is kept in PlayerPrefs and applied when set: resolution to
-/// the screen size, shadows to the shadow distance, effects to the quality level, physics to the
-/// fixed step; decals are read by the code that places them.
+/// the screen size, shadows to the shadow distance, effects to the quality level (Fast, Good or
+/// Fantastic), physics to the fixed step; decals are only kept, for the code that lays them.
 /// </summary>
 public static class Quality
 {
@@ -78,7 +78,7 @@ public static class Quality
 		set
 		{
 			PlayerPrefs.SetInt("QUALITY_EFFECTS", (int)value);
-			QualitySettings.SetQualityLevel((int)value);
+			QualitySettings.SetQualityLevel(1 + 2 * (int)value);
 		}
 	}
 
