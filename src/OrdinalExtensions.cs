@@ -21,6 +21,6 @@ public static class OrdinalExtensions
 
 	public static string ToOrdinal(this float number)
 	{
-		return ((int)System.Math.Round(number)).ToOrdinal();
+		return ((int)number).ToOrdinal();
 	}
 }
