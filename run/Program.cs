@@ -9,6 +9,7 @@ using UnityEngine;
 static class Program
 {
 	static string shownMode = "";
+	static System.Diagnostics.Stopwatch frameClock = System.Diagnostics.Stopwatch.StartNew();
 
 	static int Main()
 	{
@@ -57,6 +58,8 @@ static class Program
 					Console.WriteLine("(commands: wait SECONDS, tap NAME, key KEYCODE, quit)");
 					break;
 			}
+			// quit (or the game's own) ends the run now, not at the next line.
+			if (Host.QuitRequested) break;
 		}
 		Host.Quit();
 		return 0;
@@ -76,6 +79,9 @@ static class Program
 			Host.Step();
 			GameModeBase mode = GameModeMachine.Instance != null ? GameModeMachine.Instance.Mode : null;
 			string name = mode == null ? "" : mode.GetType().Name;
+			// In a match, frames keep to real time, so two starts on one machine step together.
+			if (mode is GameModeMultiplayer) Thread.Sleep(Math.Max(0, 1000 / 60 - (int)frameClock.ElapsedMilliseconds));
+			frameClock.Restart();
 			if (name != shownMode)
 			{
 				shownMode = name;

@@ -1600,7 +1600,7 @@ public class GameModeDrag : GameModeBase
 				SoundManager.Play("TAP");
 				Delayed.RunAll(AddKnockout);
 				EZAnimator.instance.EndAll();
-				if (levelUnlocked)
+				if (levelUnlocked && levelInfo.OID < 24)
 				{
 					endScreen.Visibility = false;
 					UIConfirm.LevelUnlocked(levelInfo.OID + 1, BackToMenu);

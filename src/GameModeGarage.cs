@@ -506,7 +506,7 @@ public class GameModeFreestyle : GameModeBase {
 		} else if (State == GameModeFreestyleState.AddingScore) {
 			if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) {
 				SoundManager.Play("TAP");
-				if (levelUnlocked) {
+				if (levelUnlocked && LevelInfo.CurrentOID < 24) {
                     endScreen.Visibility = false;
 					if (championshipResults == null) {
 						UIConfirm.LevelUnlocked(LevelInfo.CurrentOID + 1, BacktoMenu);
@@ -531,8 +531,7 @@ public class GameModeFreestyle : GameModeBase {
 				BeginFreestyle();
 			} else if (State == GameModeFreestyleState.AddingScore) {
 				SoundManager.Play("TAP");
-				// The keyboard path shows the unlock prompt only below level 24, unlike the tap
-				// path.
+				// As on the tap path, the unlock prompt is shown only below level 24.
 				if (levelUnlocked && LevelInfo.CurrentOID < 24) {
                     endScreen.Visibility = false;
  					if (championshipResults == null) {

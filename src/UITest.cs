@@ -23,7 +23,7 @@ public class UITest : MonoBehaviour {
 					ColliderDistance d = new ColliderDistance();
 					d.collider = c;
 					d.distance = c.transform.position.z;
-					colliders.Add(d);
+					if (!recent.Contains(c)) colliders.Add(d);
 				}
 			}
 			

@@ -250,8 +250,9 @@ public static class Freezer
 	static void UnFreeze()
 	{
 		
-		// UnFreeze has no guard on the frozen flag and reads the arrays filled by Freeze, so it
+		// Only a frozen scene is restored. UnFreeze reads the arrays filled by Freeze, so it
 		// relies on Freeze having run with rigidbodies and particles enabled.
+		if(frozen == false) return;
 		frozen = false;
 		
 		// Restore the frozen rigidbodies to their old velocities
@@ -280,8 +281,8 @@ public static class Freezer
 					particleEmitters[j].particles[i].velocity = freezerParticleEmitters[j].particleVelocity[i];
 				}
 				particleEmitters[j].emit = freezerParticleEmitters[j].emit;
-				// Emitters are switched back on here, whatever enabled value was recorded.
-				particleEmitters[j].enabled = true;
+				// Emitters get back the enabled value recorded by Freeze.
+				particleEmitters[j].enabled = freezerParticleEmitters[j].enabled;
 			}
 		}
 		
@@ -297,7 +298,7 @@ public static class Freezer
 		for (int i=0;i<particleSystems.Length;i++)
 		{
 			
-			particleSystems[i].Play();
+			if(particleSystems[i].isPaused) particleSystems[i].Play();
 		}
 	}
 }

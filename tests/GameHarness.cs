@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,7 +23,12 @@ public static class GameHarness
 	/// <summary>Clears the scene and builds it anew on the current data folder; with boot, runs to the main menu.</summary>
 	public static void Start(bool boot = true)
 	{
+		// A new start stands for a new run of the game: a main menu left open is closed, so its store and
+		// swipe handlers don't reach into the new run, and the native platform, made once a run, is dropped.
+		if (Machine != null && Machine.Mode is GameModeMainMenu)
+			Machine.Mode.Close(Machine);
 		Host.Reset();
+		typeof(NativePlatform).GetField("platform", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		new GameObject("UICameraOrtho", typeof(Camera), typeof(UICameraOrtho));
 		new GameObject("SoundManager", typeof(SoundManager));
 		new GameObject("GameModeMachine", typeof(GameModeMachine));
