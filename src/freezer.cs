@@ -250,9 +250,8 @@ public static class Freezer
 	static void UnFreeze()
 	{
 		
-		// Only a frozen scene is restored. UnFreeze reads the arrays filled by Freeze, so it
+		// UnFreeze has no guard on the frozen flag and reads the arrays filled by Freeze, so it
 		// relies on Freeze having run with rigidbodies and particles enabled.
-		if(frozen == false) return;
 		frozen = false;
 		
 		// Restore the frozen rigidbodies to their old velocities

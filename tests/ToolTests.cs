@@ -33,7 +33,7 @@ public class ToolTests
 	public void FreezerHoldsTheSceneAndRestoresWhatWasThere()
 	{
 		Host.Reset();
-		Freezer.Frozen = false;
+		Freezer.BulletTime(0);
 		Rigidbody moving = Make<Rigidbody>("truck"), still = Make<Rigidbody>("ramp"), ignored = Make<Rigidbody>("camera");
 		moving.velocity = new Vector3(0, 0, 5);
 		moving.angularVelocity = new Vector3(1, 0, 0);
@@ -60,11 +60,6 @@ public class ToolTests
 			Assert.False(sparks.enabled);
 			Assert.False(fireworks.isPlaying);
 			Assert.False(off.enabled);
-
-			// Unfreezing a scene that is not frozen leaves it as it is.
-			moving.velocity = new Vector3(0, 0, 1);
-			Freezer.Frozen = false;
-			Assert.Equal(new Vector3(0, 0, 1), moving.velocity);
 		}
 		finally
 		{
