@@ -24,11 +24,13 @@ public static class GameHarness
 	public static void Start(bool boot = true)
 	{
 		// A new start stands for a new run of the game: a main menu left open is closed, so its store and
-		// swipe handlers don't reach into the new run, and the native platform, made once a run, is dropped.
+		// swipe handlers don't reach into the new run, and the native platform, made once a run, is dropped,
+		// as is the level the last run left current (the main menu opens on it).
 		if (Machine != null && Machine.Mode is GameModeMainMenu)
 			Machine.Mode.Close(Machine);
 		Host.Reset();
 		typeof(NativePlatform).GetField("platform", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameEntities.LevelInfo.Current = null;
 		new GameObject("UICameraOrtho", typeof(Camera), typeof(UICameraOrtho));
 		new GameObject("SoundManager", typeof(SoundManager));
 		new GameObject("GameModeMachine", typeof(GameModeMachine));
