@@ -70,6 +70,17 @@ public static class GameHarness
 		Host.Step(2);
 	}
 
+	/// <summary>Runs the action with the game's log captured, and returns that log.</summary>
+	public static string Log(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
+	}
+
 	public static void Key(KeyCode key)
 	{
 		Input.PressKey(key);

@@ -39,17 +39,6 @@ public class ScreenJobTests
 		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 	}
 
-	/// <summary>The game's log written while the action runs.</summary>
-	static string Log(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return log.ToString();
-	}
-
 	/// <summary>Ends the running event from the pause menu, then taps on through the results to the garage.</summary>
 	static void EndRunToGarage()
 	{
@@ -306,9 +295,9 @@ public class ScreenJobTests
 
 		// Rate opens the rating page; restore asks the store for what was bought.
 		GameHarness.Tap("options");
-		Assert.Contains("Application.OpenURL: " + GameVars.RateURLAndroid, Log(() => GameHarness.Tap("rate")));
+		Assert.Contains("Application.OpenURL: " + GameVars.RateURLAndroid, GameHarness.Log(() => GameHarness.Tap("rate")));
 		GameHarness.Tap("options");
-		Assert.Contains("Product List Received", Log(() => { GameHarness.Tap("restore"); GameHarness.Frames(5); }));
+		Assert.Contains("Product List Received", GameHarness.Log(() => { GameHarness.Tap("restore"); GameHarness.Frames(5); }));
 		Assert.False(UIOptions.Instance.Visibility);
 	}
 
@@ -330,7 +319,7 @@ public class ScreenJobTests
 			GameHarness.Until(() => Field<bool>(news, "gotTexture"), 2);
 			Assert.True(Field<Renderer>(news, "texture").material.mainTexture.width > 2);
 
-			Assert.Contains("Application.OpenURL: " + GameVars.NewsValue("link"), Log(() => GameHarness.Tap("link")));
+			Assert.Contains("Application.OpenURL: " + GameVars.NewsValue("link"), GameHarness.Log(() => GameHarness.Tap("link")));
 			Assert.False(news.Visibility);
 			GameHarness.Tap("news");
 			GameHarness.Tap("back");
@@ -356,7 +345,7 @@ public class ScreenJobTests
 		NativePlatform platform = GameHarness.Machine.NativePlatform;
 		Assert.True(platform.IsLoggedIn);
 		Assert.Equal("LocalPlayer", platform.UserProfile.userName);
-		string shown = Log(() => { GameHarness.Tap("leaderboard"); GameHarness.Tap("achievements"); });
+		string shown = GameHarness.Log(() => { GameHarness.Tap("leaderboard"); GameHarness.Tap("achievements"); });
 		Assert.Contains("PlayGames: leaderboards screen", shown);
 		Assert.Contains("PlayGames: achievements screen", shown);
 
@@ -372,7 +361,7 @@ public class ScreenJobTests
 
 		// Signed out, nothing is shown or reported.
 		GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
-		Assert.DoesNotContain("PlayGames:", Log(() =>
+		Assert.DoesNotContain("PlayGames:", GameHarness.Log(() =>
 		{
 			platform.ShowLeaderboards();
 			platform.SubmitScore("drag_1", 1);

@@ -12,13 +12,9 @@ public class ToolTests
 	// Runs the action with the game's log captured; fails if an exception was logged.
 	static string Log(Action action)
 	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		Assert.DoesNotContain("Exception: ", log.ToString());
-		return log.ToString();
+		string log = GameHarness.Log(action);
+		Assert.DoesNotContain("Exception: ", log);
+		return log;
 	}
 
 	static void Touch(TouchPhase phase, float x, float y)
