@@ -1,5 +1,5 @@
 // The start: the host's part of the engine. It builds the scene's objects, steps frames and reads
-// typed commands from standard input: wait SECONDS, tap NAME, key KEYCODE, quit.
+// typed commands from standard input: wait SECONDS, tap NAME, key KEYCODE, axis NAME VALUE, show, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -51,11 +51,19 @@ static class Program
 					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 					Step(2);
 					break;
+				case "axis":
+					string[] axis = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					Input.SetAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture));
+					Step(2);
+					break;
+				case "show":
+					Show();
+					break;
 				case "quit":
 					Host.QuitRequested = true;
 					break;
 				default:
-					Console.WriteLine("(commands: wait SECONDS, tap NAME, key KEYCODE, quit)");
+					Console.WriteLine("(commands: wait SECONDS, tap NAME, key KEYCODE, axis NAME VALUE, show, quit)");
 					break;
 			}
 			// quit (or the game's own) ends the run now, not at the next line.
@@ -70,6 +78,15 @@ static class Program
 		new GameObject("UICameraOrtho", typeof(Camera), typeof(UICameraOrtho));
 		new GameObject("SoundManager", typeof(SoundManager));
 		new GameObject("GameModeMachine", typeof(GameModeMachine));
+	}
+
+	// The screen: each open menu, then each label that shows text.
+	static void Show()
+	{
+		foreach (Menu menu in UnityEngine.Object.FindObjectsOfType<Menu>())
+			if (menu.Visibility) Console.WriteLine("[" + menu.name + "]");
+		foreach (SpriteText label in UnityEngine.Object.FindObjectsOfType<SpriteText>())
+			if (!label.IsHidden() && label.renderer.enabled && label.Text != "") Console.WriteLine(label.name + ": " + label.Text);
 	}
 
 	static void Step(int frames)
