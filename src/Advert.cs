@@ -193,9 +193,12 @@ public class AdvertAdMob : AdvertPlatform
     {
         if (type == InterstitialType.Quit)
         {
-            if (interstitialAdQuit != null && interstitialAdQuit.IsLoaded())
+            if (interstitialAdQuit == null)
             {
                 interstitialAdQuit = CreateInterstitial(interstitialUnitIdQuit);
+            }
+            if (interstitialAdQuit.IsLoaded())
+            {
                 interstitialAdQuit.Show();
             }
         }

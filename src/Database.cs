@@ -786,16 +786,13 @@ public static class Database
 		int[] dontPick = new int[] { 43, 44, 45, 46, 49, 50, 54 };
 		
 		// numberOfTrucks must not exceed the number of drawable trucks, which excludes the
-		// player's truck, dontPick and the last catalogue entry. Otherwise the inner loop never
-		// finds a new pick.
+		// player's truck and dontPick. Otherwise the inner loop never finds a new pick.
 		while(result.Count < numberOfTrucks)
 		{
 			int pick = 0;
 			do
 			{
-				// Unity's integer Random.Range excludes its max, so the index runs from 0 to Count
-				// - 2 and the last truck in catalogue order is never drawn.
-				pick = UnityEngine.Random.Range(0, tmp.Count() - 1);
+				pick = UnityEngine.Random.Range(0, tmp.Count());
 			}
 			while(diffInts.Contains(truckList[pick].OID) || truckList[pick].OID == playerTruck.OID || dontPick.Contains(truckList[pick].OID));
 			

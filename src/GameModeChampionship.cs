@@ -72,6 +72,10 @@ public class GameModeChampionship : GameModeBase
         {
             GameModeMachine.Instance.Mode = new GameModeMainMenu(Database.Profile.truck);
         }
+        if (PlayerActions.Select.WasPressed && results.nextEvent < events.Length)
+        {
+            OnKeyDown(KeyCode.Return);
+        }
     }
 
     public override void ManualFixedUpdate (GameModeMachine m)
@@ -228,7 +232,7 @@ public class GameModeChampionship : GameModeBase
 
         Database.StoreObject(results);
 
-        Database.Profile.championship = championshipProgress.OID;
+        Database.Profile.championship = championshipProgress.championship;
         Database.Save();
         // Tells the machine the mode is ready.
         gameModeLoaded(0);

@@ -508,13 +508,7 @@ public class GameModeFreestyle : GameModeBase {
 				SoundManager.Play("TAP");
 				if (levelUnlocked && LevelInfo.CurrentOID < 24) {
                     endScreen.Visibility = false;
-					if (championshipResults == null) {
-						UIConfirm.LevelUnlocked(LevelInfo.CurrentOID + 1, BacktoMenu);
-					} else {
-						// In a championship the prompt is given the current level rather than the
-						// next one.
-						UIConfirm.LevelUnlocked(LevelInfo.CurrentOID, BacktoMenu);
-					}
+					UIConfirm.LevelUnlocked(LevelInfo.CurrentOID + 1, BacktoMenu);
 				} else {
 					BacktoMenu();
 				}
@@ -534,11 +528,7 @@ public class GameModeFreestyle : GameModeBase {
 				// As on the tap path, the unlock prompt is shown only below level 24.
 				if (levelUnlocked && LevelInfo.CurrentOID < 24) {
                     endScreen.Visibility = false;
- 					if (championshipResults == null) {
-						UIConfirm.LevelUnlocked(LevelInfo.CurrentOID + 1, BacktoMenu);
-					} else {
-						UIConfirm.LevelUnlocked(LevelInfo.CurrentOID, BacktoMenu);
-					}
+					UIConfirm.LevelUnlocked(LevelInfo.CurrentOID + 1, BacktoMenu);
 				} else {
 					BacktoMenu();
 				}

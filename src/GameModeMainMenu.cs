@@ -351,9 +351,8 @@ public class GameModeMainMenu : GameModeBase
             var k = Resources.Load<Texture2D>("Assets/Textures/GrimImage");
 
             GenericStoreProduct truckProd;
-            // The GRIM prompt needs store info for TRUCK_59, IAP 70 unavailable, and both IAP 51
-            // and IAP 52 available.
-            if (Store.GetProductInfo(Store.PRODUCT_ID.TRUCK_59, out truckProd) && !Database.GetIAPAvailable(70) && Database.GetIAPAvailable(51) && Database.GetIAPAvailable(52))
+            // The GRIM prompt needs store info for TRUCK_59, and none of IAP 70, 51 and 52 owned.
+            if (Store.GetProductInfo(Store.PRODUCT_ID.TRUCK_59, out truckProd) && !Database.GetIAPAvailable(70) && !Database.GetIAPAvailable(51) && !Database.GetIAPAvailable(52))
             {
                 Generator.UI.Confirm(StarterPack,
             string.Format("Get GRIM for {0}!", truckProd.formattedPrice), k, "[#00FF00]Buy", "[#808080]No");

@@ -237,6 +237,7 @@ public class GameModeMultiplayer : GameModeBase
 		network.OnError += OnError;
 		network.OnClose += OnClose;
 		network.OnAsk += OnAsk;
+		network.OnPeerDisconnected += OnPlayerDisconnected;
 		network.OnPeerDisconnected += OnPeerDisconnected;
 	}
 
@@ -1091,7 +1092,7 @@ public class GameModeMultiplayer : GameModeBase
 		}
 	}
 
-	void OnPlayerDisconnected (long participantId)
+	void OnPlayerDisconnected (long participantId, int playersLeft)
 	{
 		if (players.ContainsKey (participantId)) {
 			var info = players [participantId];
@@ -1148,6 +1149,7 @@ public class GameModeMultiplayer : GameModeBase
 			network.OnClose -= OnClose;
 			network.OnAsk -= OnAsk;
 			network.OnPeerDisconnected -= OnPeerDisconnected;
+			network.OnPeerDisconnected -= OnPlayerDisconnected;
 			network.Disconnect ();
 		}
 

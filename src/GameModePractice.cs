@@ -254,8 +254,8 @@ using SD.Tools.Algorithmia.Timers;
 
         /// <summary>
         /// The first two checks are identical. After the first has called BeginFreestyle, state is
-        /// Freestyle, so the second does not fire. The third also pauses in that same frame
-        /// whenever it is not already paused.
+        /// Freestyle, so the second does not fire. The third pauses on Cancel whenever it is not
+        /// already paused.
         /// </summary>
         protected void OnKeydown()
         {
@@ -273,7 +273,7 @@ using SD.Tools.Algorithmia.Timers;
                 BeginFreestyle(null);
             }
 
-            if ((PlayerActions.Select.IsPressed && PlayerActions.Select.HasChanged) && !UIPause.IsPaused)
+            if ((PlayerActions.Cancel.IsPressed && PlayerActions.Cancel.HasChanged) && !UIPause.IsPaused)
             {
                 UIPause.IsPaused = true;
 

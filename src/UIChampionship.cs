@@ -91,19 +91,15 @@ public class UIChampionship : Menu
 		}
 	}
 	
-	/// <summary>
-	/// Next steps the lint backward and Previous steps it forward, so the buttons move in the
-	/// opposite direction to their names.
-	/// </summary>
 	public void Next()
 	{
-		this.selected.Previous();
+		this.selected.Next();
 		this.Select(this.selected.Value, this.speed);
 	}
 	
 	public void Previous()
 	{
-		this.selected.Next();
+		this.selected.Previous();
 		this.Select(this.selected.Value, this.speed);
 	}
 	

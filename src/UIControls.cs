@@ -317,9 +317,6 @@ public class UIControls : Menu
 	{
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
 		{
-			// Opening the type picker also stores vibration as enabled, whatever was chosen
-			// before.
-			Database.SetSystemProperty(Database.SystemPropertyEnum.VibrationEnabled, true);
 			SoundManager.Play("TAP");
 			
 			this.menuSelect.Visibility = true;

@@ -178,8 +178,7 @@ public class UIOptions : Menu
 			Store.RestorePurchases();
 			if (this.createFromPause)
 			{
-				// Sets only the visibility flag and calls no Pause logic.
-				UIPause.Visible = true;
+				UIPause.IsPaused = true;
 			}
 		}
 	}

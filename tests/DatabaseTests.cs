@@ -180,6 +180,26 @@ public class DatabaseTests
 	}
 
 	[Fact]
+	public void RivalsAreDrawnFromTheWholeCatalogueButTheKeptOut()
+	{
+		Boot();
+		TruckInfo[] catalogue, rivals;
+		Database.Trucks(out catalogue);
+		TruckInfo player = catalogue[0];
+		var drawn = new System.Collections.Generic.HashSet<int>();
+		for (int i = 0; i < 100; i++)
+		{
+			Database.Trucks(11, true, player, out rivals);
+			Assert.Equal(11, rivals.Take(11).Select(t => t.OID).Distinct().Count());
+			Assert.Same(player, rivals[11]);
+			drawn.UnionWith(rivals.Take(11).Select(t => t.OID));
+		}
+		Assert.Contains(catalogue.Last().OID, drawn);
+		Assert.DoesNotContain(player.OID, drawn);
+		Assert.Empty(drawn.Intersect(new[] { 43, 44, 45, 46, 49, 50, 54 }));
+	}
+
+	[Fact]
 	public void ReopeningRepairsDuplicateRows()
 	{
 		Boot();

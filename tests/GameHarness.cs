@@ -25,11 +25,13 @@ public static class GameHarness
 	{
 		// A new start stands for a new run of the game: a main menu left open is closed, so its store and
 		// swipe handlers don't reach into the new run, and the native platform, made once a run, is dropped,
-		// as is the level the last run left current (the main menu opens on it).
+		// as is the level the last run left current (the main menu opens on it) and the main menu's
+		// first-open flag (the offer waits for its second open).
 		if (Machine != null && Machine.Mode is GameModeMainMenu)
 			Machine.Mode.Close(Machine);
 		Host.Reset();
 		typeof(NativePlatform).GetField("platform", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(GameModeMainMenu).GetField("firstLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		GameEntities.LevelInfo.Current = null;
 		new GameObject("UICameraOrtho", typeof(Camera), typeof(UICameraOrtho));
 		new GameObject("SoundManager", typeof(SoundManager));

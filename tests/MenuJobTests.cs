@@ -247,6 +247,13 @@ public class MenuJobTests
 		try
 		{
 			Start();
+			// A later main menu offers GRIM, once, to a player who owns neither all trucks nor everything.
+			GameHarness.Enter(new GameModeMainMenu(Database.Profile.truck));
+			Assert.StartsWith("Get GRIM for ", ConfirmTitle);
+			GameHarness.Tap("confirm_no");
+			Assert.Equal(1, PlayerPrefs.GetInt("GRIM_DEAL"));
+			Assert.Empty(Bought());
+
 			// An in-app truck: the one before the last (the last is GRIM).
 			GameHarness.Tap("btnPrev");
 			GameHarness.Tap("btnPrev");
@@ -298,14 +305,11 @@ public class MenuJobTests
 			GameHarness.Tap("offer_buy");
 			Assert.Equal(new[] { inApp.purchaseKey, 50, 51, 52 }, Bought());
 
-			// With trucks and everything bought and GRIM not, a later main menu offers GRIM.
+			// With trucks and everything bought, a later main menu offers GRIM no more.
+			GameHarness.Tap("confirm_ok");
+			PlayerPrefs.SetInt("GRIM_DEAL", 0);
 			GameHarness.Enter(new GameModeMainMenu(Database.Profile.truck));
-			Assert.True(UIConfirm.Instance.Visibility);
-			Assert.Equal("Get GRIM for $0.99!", ConfirmTitle);
-			Prime31.GoogleIAB.PayNextPurchaseForTest();
-			GameHarness.Tap("confirm_yes");
-			Assert.Equal(new[] { inApp.purchaseKey, 50, 51, 52, 70 }, Bought());
-			Assert.Equal(1, PlayerPrefs.GetInt("GRIM_DEAL"));
+			Assert.False(UIConfirm.Instance.Visibility);
 		}
 		finally
 		{
@@ -402,8 +406,9 @@ public class MenuJobTests
 		GameHarness.Tap("btnExit");
 		GameHarness.Frames(2);
 		Assert.True(UIConfirm.Instance.Visibility);
-		GameHarness.Tap("confirm_yes");
+		string log = GameHarness.Log(() => GameHarness.Tap("confirm_yes"));
 		Assert.Equal(adverts + 1, Adverts.InterstitialCount);
+		Assert.Contains("Interstitial ad shown: ca-app-pub-0000000000000000/1111111111", log);
 		Assert.Equal("Leaving MTD", ConfirmTitle);
 		Assert.False(Host.QuitRequested);
 		GameHarness.Seconds(1.5f);

@@ -106,11 +106,10 @@ public class MultiplayerJobTests
 		Run(() => Last<Load>() != null, 5);
 		Assert.Equal(1, Last<Load>().index);
 
-		// The peer leaves: the game says so, and OK goes back to the main menu.
+		// The peer leaves on the last level: the game drops it and, alone, quits to the main menu.
 		peer.Disconnect();
-		Run(() => UIConfirm.Instance.bodyText.Text.Contains("disconnected"), 5);
-		GameHarness.Tap("confirm_ok");
-		GameHarness.Until(() => GameHarness.Machine.Mode is GameModeMainMenu, 10);
+		Run(() => GameHarness.Machine.Mode is GameModeMainMenu, 5);
+		Assert.DoesNotContain("disconnected", UIConfirm.Instance.bodyText.Text);
 	}
 
 	[Fact]

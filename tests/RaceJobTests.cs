@@ -185,8 +185,10 @@ public class RaceJobTests
 		Boot();
 		GameModePractice practice = new GameModePractice(1, false);
 		GameHarness.Enter(practice);
-		GameHarness.Tap(null);
+		// Return skips the intro and does not pause; Cancel pauses.
+		GameHarness.Key(KeyCode.Return);
 		Assert.Equal(GameModePractice.GameModePracticeState.Freestyle, GameModePractice.state);
+		Assert.False(UIPause.IsPaused);
 		Assert.False(UITrick.Instance.timer.Visibility);
 		Input.SetAxis("Vertical", 1);
 		Vector3 start = Truck.transform.position;
@@ -197,7 +199,7 @@ public class RaceJobTests
 		Assert.Same(practice, GameHarness.Machine.Mode);
 		Assert.Equal(GameModePractice.GameModePracticeState.Freestyle, GameModePractice.state);
 
-		GameHarness.Tap("ButtonPause");
+		GameHarness.Key(KeyCode.Escape);
 		Assert.True(UIPause.Visible);
 		GameHarness.Tap("restart");
 		GameHarness.Until(() => GameHarness.Machine.Mode is GameModePractice && GameHarness.Machine.Mode != practice, 10);
@@ -234,6 +236,10 @@ public class RaceJobTests
 		Assert.False(UIPause.Visible);
 		GameHarness.Tap("back");
 		Assert.False(UIOptions.Instance.Visibility);
+		Assert.True(UIPause.Visible);
+		// Restore from those options also brings the pause menu back.
+		GameHarness.Tap("options");
+		GameHarness.Tap("restore");
 		Assert.True(UIPause.Visible);
 
 		GameHarness.Tap("resume");

@@ -83,6 +83,8 @@ public class ScreenJobTests
 		Assert.True(cards.Visibility);
 		GameHarness.Tap("championship_3");
 		Assert.Equal(2, cards.selected.Value);
+		GameHarness.Key(KeyCode.RightArrow);
+		Assert.Equal(3, cards.selected.Value);
 		GameHarness.Tap("championship_1");
 		GameHarness.Tap("btnChampionshipSelect");
 		WaitFor<GameModeChampionship>();
@@ -145,6 +147,9 @@ public class ScreenJobTests
 		Assert.False(Standings.trophies[1].gold.activeSelf);
 		ChampionshipResults none;
 		Assert.False(Database.FindUnfinishedChampionship(1, out none));
+		// With no event left, Return starts nothing.
+		Assert.DoesNotContain("Exception", GameHarness.Log(() => GameHarness.Key(KeyCode.Return)));
+		Assert.IsType<GameModeChampionship>(Mode);
 		GameHarness.Tap(null);
 		WaitFor<GameModeMainMenu>();
 	}
@@ -156,12 +161,14 @@ public class ScreenJobTests
 		OpenChampionship("championship_2");
 		WaitFor<GameModeChampionship>();
 		Assert.Equal(2, ChampionshipInfo.Current.OID);
-		GameHarness.Tap("race");
+		GameHarness.Key(KeyCode.Return);
 		EndRunToGarage();
 		GameHarness.Tap("garage_back");
 		WaitFor<GameModeChampionship>();
 		GameHarness.Tap("back");
 		WaitFor<GameModeMainMenu>();
+		// The picker opens on the championship last played.
+		Assert.Equal(1, MainMenu.Instance.championship.selected.Value);
 
 		// The same truck goes straight back to the season where it was left.
 		OpenChampionship("championship_2");
@@ -199,6 +206,25 @@ public class ScreenJobTests
 		TruckInfo truck2;
 		Database.Truck(2, out truck2);
 		Assert.Contains(truck2.displayName, Standings.names.Select(n => n.Text));
+	}
+
+	[Fact]
+	public void Championship_FreestyleWinNamesTheLevelItUnlocks()
+	{
+		Boot();
+		OpenChampionship("championship_1");
+		WaitFor<GameModeChampionship>();
+		ChampionshipResults results;
+		Database.FindUnfinishedChampionship(1, out results);
+		GameHarness.Enter(new GameModeFreestyle(1, results, false));
+		GameHarness.Tap(null);
+		Input.SetAxis("Vertical", 1);
+		Input.SetAxis("Horizontal", 0.5f);
+		GameHarness.Until(() => GameModeFreestyle.State == GameModeFreestyle.GameModeFreestyleState.Screenshot, 70);
+		GameHarness.Tap("back");
+		GameHarness.Until(() => GameModeFreestyle.State == GameModeFreestyle.GameModeFreestyleState.AddingScore, 2);
+		GameHarness.Tap("tapToContinue");
+		Assert.Equal("Level 2 Unlocked!", UIConfirm.Instance.titleText.Text);
 	}
 
 	[Fact]
@@ -248,12 +274,12 @@ public class ScreenJobTests
 		UIControls controls = UnityEngine.Object.FindObjectOfType<UIControls>();
 		SpriteText type = Field<UIButton3D>(controls, "changeType").transform.Find("title").GetComponent<SpriteText>();
 		Assert.Equal("TAP", type.Text);
+		GameHarness.Tap("off");
 		GameHarness.Tap("type");
 		GameHarness.Tap("joystick");
 		Assert.Equal("JOYSTICK", type.Text);
 		Assert.Equal((int)InputMode.Joystick, Setting(Database.SystemPropertyEnum.SteeringMode).valInt);
 		Assert.Equal((int)InputMode.Tap, Setting(Database.SystemPropertyEnum.ThrottleMode).valInt);
-		GameHarness.Tap("off");
 		Assert.False(Setting(Database.SystemPropertyEnum.VibrationEnabled).valBool);
 		Field<UISlider>(controls, "sensitivity").Value = 0.8f;
 		GameHarness.Tap("back");
