@@ -1,6 +1,6 @@
 /// <summary>
-/// The versus panel of a drag heat: the two trucks' names, shown during the camera pan. Its skip
-/// button is a place to tap, which the drag mode's touch listener takes as "skip the pan".
+/// The versus panel of a drag heat: the two trucks' names, shown during the camera pan. A tap
+/// anywhere, which the drag mode's touch listener takes, skips the pan.
 /// </summary>
 public class UIDragVersus : Menu
 {
@@ -9,7 +9,6 @@ public class UIDragVersus : Menu
 
 	public SpriteText playerName;
 	public SpriteText competitorName;
-	public UIButton3D tapToContinue;
 
 	public void UpdateItems()
 	{

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The qualifying table after the heats: eight rows, the player's place, and whether the player
-/// qualified. A tap (on tapToContinue or anywhere) moves the drag event on.
+/// qualified. A tap anywhere moves the drag event on.
 /// </summary>
 public class UIEndDragQualify : Menu
 {
@@ -11,7 +11,6 @@ public class UIEndDragQualify : Menu
 	public SpriteText position;
 	public SpriteText qualified;
 	public SpriteText didnotqualify;
-	public UIButton3D tapToContinue;
 
 	public Material you;
 	public Material gray;

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The result of one drag heat: both trucks' reaction, splits and time, and who won. A tap (on
-/// tapToContinue or anywhere) moves the drag event on.
+/// The result of one drag heat: both trucks' reaction, splits and time, and who won. A tap
+/// anywhere moves the drag event on.
 /// </summary>
 public class UIEndDragRace : Menu
 {
@@ -21,7 +21,6 @@ public class UIEndDragRace : Menu
 	public SpriteText competitorTime;
 
 	public SpriteText winlose;
-	public UIButton3D tapToContinue;
 
 	public Material largeRed;
 	public Material largeGreen;

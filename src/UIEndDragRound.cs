@@ -3,8 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The knockout board: the drag mode adds a UIEndRoundItem per truck at the qualifying places and
-/// moves the winners of each round to the next column. A tap (on tapToContinue or anywhere) moves
-/// the drag event on.
+/// moves the winners of each round to the next column. A tap anywhere moves the drag event on.
 /// </summary>
 public class UIEndDragRound : Menu
 {
@@ -17,7 +16,6 @@ public class UIEndDragRound : Menu
 
 	public SpriteText won;
 	public SpriteText lost;
-	public UIButton3D tapToContinue;
 
 	public Material knockedout;
 }

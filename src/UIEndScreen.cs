@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The end of an event: the standings and the money. Each amount goes into the profile's cash when
 /// it is added and counts up on its line; Finish ends the counting and saves the profile. A tap
-/// (on tapToContinue or anywhere) leaves the event.
+/// anywhere leaves the event.
 /// </summary>
 public class UIEndScreen : Menu
 {
@@ -11,7 +11,6 @@ public class UIEndScreen : Menu
 	public UICashCustom winnings;
 	public UICashCustom sponsor;
 	public UICashCustom repairs;
-	public UIButton3D tapToContinue;
 
 	public void AddWinnings(int amount, int multiplier)
 	{

@@ -35,6 +35,7 @@ public class DatabaseTests
 	public void ProgressIsKeptAcrossARestart()
 	{
 		Boot();
+		int firstBootFrames = UnityEngine.Time.frameCount;
 		SystemProperty property;
 		Assert.Equal(150000, Database.Profile.cash);
 		Assert.True(Database.GetSystemProperty(Database.SystemPropertyEnum.SoundVolume, out property));
@@ -45,10 +46,13 @@ public class DatabaseTests
 		Database.Save();
 		Boot(false);
 		Assert.Equal(150000, Database.Profile.cash);
+		// The performance check (two seconds of frames) is skipped on the second boot.
+		Assert.True(UnityEngine.Time.frameCount < firstBootFrames - 100, firstBootFrames + " then " + UnityEngine.Time.frameCount);
 
 		Database.SetUnlockedTruck(3);
 		Database.Profile.AddCash(-100000);
 		Database.SetSystemProperty(Database.SystemPropertyEnum.MusicVolume, 0.25f);
+		Database.SetSystemProperty(Database.SystemPropertyEnum.VibrationEnabled, false);
 		UpgradeInfo engine;
 		Database.Upgrade(UpgradeType.Engine, 2, out engine);
 		Database.SetAttachedUpgrade(3, engine.OID, engine.type, engine.index);
@@ -67,6 +71,7 @@ public class DatabaseTests
 		Assert.Equal(new[] { 3 }, trucks.Select(t => t.OID));
 		Assert.True(Database.GetSystemProperty(Database.SystemPropertyEnum.MusicVolume, out property));
 		Assert.Equal(0.25f, property.valFloat);
+		Assert.False(Vibration.vibration);
 		Assert.Equal(324 + 50, Database.FindTruckHorsePower(3));
 		Assert.True(Database.FindUnlockedLevels(out levels));
 		Assert.Equal(new[] { 1, 2 }, levels.Select(l => l.OID));

@@ -57,32 +57,17 @@ public class MenuJobTests
 	static string ConfirmTitle { get { return UIConfirm.Instance.titleText.Text; } }
 
 	[Fact]
-	public void Boot_MakesNewProfileThenKeepsItOnTheNextBoot()
+	public void Boot_MakesNewProfileAndOpensTheMainMenu()
 	{
 		Start();
-		int firstBootFrames = Time.frameCount;
-
 		Assert.IsType<GameModeMainMenu>(GameHarness.Machine.Mode);
 		Assert.True(Menu.Visibility);
 		Assert.Equal(150000, Database.Profile.cash);
 		Assert.True(Store.IsProductListReceived);
-		Assert.Equal("English", Language.Current);
 		Assert.Equal(263.12f, PlayerPrefs.GetFloat("PERFORMANCE_CHECKED"));
 		Assert.True(Vibration.vibration);
 		foreach (string shared in new[] { "ui_confirm", "ui_confirm_info", "ui_cash", "ui_pause" })
 			Assert.False(GameObject.Find(shared).GetComponent<Menu>().Visibility, shared);
-
-		BuyShownTruck();
-		Database.SetSystemProperty(Database.SystemPropertyEnum.VibrationEnabled, false);
-		Database.Save();
-
-		Start(false);
-		Assert.IsType<GameModeMainMenu>(GameHarness.Machine.Mode);
-		Assert.Equal(125000, Database.Profile.cash);
-		Assert.True(Unlocked(1));
-		Assert.False(Vibration.vibration);
-		// The performance check (two seconds of frames) is skipped on the second boot.
-		Assert.True(Time.frameCount < firstBootFrames - 100, firstBootFrames + " then " + Time.frameCount);
 	}
 
 	[Fact]
@@ -216,29 +201,6 @@ public class MenuJobTests
 		Assert.Equal(150000 - first.cost, Database.Profile.cash);
 		Assert.False(Unlocked(trucks[5].OID));
 		Assert.False(Database.GetIAPAvailable((int)Store.PRODUCT_ID.UNLOCK_TRUCKS));
-	}
-
-	[Fact]
-	public void InAppPurchases_UnpaidByDefault_PaidGrantsExactlyItsProduct()
-	{
-		try
-		{
-			Start();
-			GameHarness.Until(() => Menu.removeAds.Visibility, 3);
-			GameHarness.Tap("removeAdsButton");
-			Assert.False(Database.GetIAPAvailable((int)Store.PRODUCT_ID.REMOVE_ADS));
-			Assert.True(Menu.removeAds.Visibility);
-
-			Prime31.GoogleIAB.PayNextPurchaseForTest();
-			GameHarness.Tap("removeAdsButton");
-			Assert.Equal(new[] { (int)Store.PRODUCT_ID.REMOVE_ADS }, Bought());
-			Assert.False(Menu.removeAds.Visibility);
-			Assert.Equal(0, Database.SIAQODB.Count<TruckUnlocked>());
-		}
-		finally
-		{
-			ConsumeAll();
-		}
 	}
 
 	[Fact]

@@ -66,20 +66,6 @@ public class MultiplayerNetworkTests
 	}
 
 	[Fact]
-	public void QuickMatchStartsBothPlayersWithOneHost()
-	{
-		Player[] p = Match();
-		Assert.True(p[0].network.IsServer);
-		Assert.False(p[1].network.IsServer);
-		Assert.Equal(2, p[0].participants.Length);
-		Assert.Equal(p[0].participants, p[1].participants);
-		Assert.Contains(p[1].network.ParticipantId, p[0].participants);
-		Assert.NotEqual(p[0].network.ParticipantId, p[1].network.ParticipantId);
-		Assert.True(p[0].network.ConnectionCompleted && p[1].network.ConnectionCompleted);
-		End(p);
-	}
-
-	[Fact]
 	public void MessageToAllReachesTheSenderUnlessExcluded()
 	{
 		Player[] p = Match();

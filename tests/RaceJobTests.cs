@@ -30,7 +30,7 @@ public class RaceJobTests
 	static void TapUntil(GameModeDrag drag, params GameModeDrag.GameModeDragState[] states)
 	{
 		for (int i = 0; i < 6 && !states.Contains(drag.State); i++)
-			GameHarness.Tap("tapToContinue");
+			GameHarness.Tap(null);
 		Assert.Contains(drag.State, states);
 	}
 
@@ -84,7 +84,7 @@ public class RaceJobTests
 		GameHarness.Seconds(5);
 		Assert.True(Database.Profile.cash >= cash + LevelInfo.Current.positionEarnings[0] / 2);
 		Assert.True(LevelUnlocked(2));
-		GameHarness.Tap("tapToContinue");
+		GameHarness.Tap(null);
 		GameHarness.Tap("confirm_ok");
 		GameHarness.Until(() => GameHarness.Machine.Mode is GameModeGarage, 10);
 	}
@@ -98,7 +98,7 @@ public class RaceJobTests
 		GameModeDrag drag = new GameModeDrag(24, true);
 		GameHarness.Enter(drag);
 		WinEvent(drag);
-		GameHarness.Tap("tapToContinue");
+		GameHarness.Tap(null);
 		GameHarness.Until(() => GameHarness.Machine.Mode is GameModeGarage, 10);
 	}
 
@@ -107,6 +107,8 @@ public class RaceJobTests
 	{
 		Boot();
 		int cash = Database.Profile.cash;
+		var scores = GooglePlayGames.PlayGamesPlatform.Instance.Scores;
+		int before = scores.Count;
 		GameModeDrag drag = new GameModeDrag(1, true);
 		GameHarness.Enter(drag);
 		GameHarness.Until(() => drag.State == GameModeDrag.GameModeDragState.Dragging, 10);
@@ -124,11 +126,14 @@ public class RaceJobTests
 		Assert.Equal(FixtureRoundType.Finished, drag.fixture.Round);
 		Assert.Equal(12, drag.fixture.FindOverallPosition(1));
 		Assert.Equal(0.95f, DragDifficulty.Get("1"), 3);
+		// The level's best and the total are reported once each.
+		Assert.Equal(new[] { "drag_1", "total_drag" }, scores.Skip(before).Select(s => s.Key));
+		Assert.Equal(60000, scores[before].Value);
 
 		GameHarness.Seconds(5);
 		Assert.Equal(cash, Database.Profile.cash);
 		Assert.False(LevelUnlocked(2));
-		GameHarness.Tap("tapToContinue");
+		GameHarness.Tap(null);
 		GameHarness.Until(() => GameHarness.Machine.Mode is GameModeGarage, 10);
 	}
 
@@ -174,7 +179,7 @@ public class RaceJobTests
 		GameHarness.Seconds(5);
 		Assert.True(Database.Profile.cash > cash + LevelInfo.Current.positionEarnings[0] / 2);
 		Assert.True(LevelUnlocked(2));
-		GameHarness.Tap("tapToContinue");
+		GameHarness.Tap(null);
 		GameHarness.Tap("confirm_ok");
 		GameHarness.Until(() => GameHarness.Machine.Mode is GameModeGarage, 10);
 	}
@@ -278,7 +283,7 @@ public class RaceJobTests
 		GameHarness.Seconds(5);
 		Assert.Equal(cash, Database.Profile.cash);
 		Assert.False(LevelUnlocked(2));
-		GameHarness.Tap("tapToContinue");
+		GameHarness.Tap(null);
 		GameHarness.Until(() => GameHarness.Machine.Mode is GameModeGarage, 10);
 	}
 

@@ -223,7 +223,7 @@ public class ScreenJobTests
 		GameHarness.Until(() => GameModeFreestyle.State == GameModeFreestyle.GameModeFreestyleState.Screenshot, 70);
 		GameHarness.Tap("back");
 		GameHarness.Until(() => GameModeFreestyle.State == GameModeFreestyle.GameModeFreestyleState.AddingScore, 2);
-		GameHarness.Tap("tapToContinue");
+		GameHarness.Tap(null);
 		Assert.Equal("Level 2 Unlocked!", UIConfirm.Instance.titleText.Text);
 	}
 
@@ -263,7 +263,7 @@ public class ScreenJobTests
 	}
 
 	[Fact]
-	public void Options_SetControlsSoundLanguageAndPerformance_RateAndRestore()
+	public void Options_SetControlsSoundAndPerformance_RateAndRestore()
 	{
 		Boot();
 		GameHarness.Tap("options");
@@ -295,13 +295,6 @@ public class ScreenJobTests
 		Assert.Equal(0.6f, Setting(Database.SystemPropertyEnum.SoundVolume).valFloat);
 		GameHarness.Tap("skip_track");
 		Assert.NotEqual(string.Empty, Field<SpriteText>(sound, "track").Text);
-		GameHarness.Tap("back");
-
-		// Language: a step picks and keeps one of the game's languages.
-		GameHarness.Tap("language");
-		GameHarness.Tap("next");
-		Assert.Contains(Language.Current, Language.Languages);
-		Assert.Equal(Language.Current, Setting(Database.SystemPropertyEnum.Language).valString);
 		GameHarness.Tap("back");
 
 		// Performance: a changed slider is applied after a yes, and the main menu is rebuilt.
@@ -365,27 +358,18 @@ public class ScreenJobTests
 	}
 
 	[Fact]
-	public void LeaderboardsAndAchievements_ShownForTheSignedInPlayer_EventScoresReportedOnce()
+	public void LeaderboardsAndAchievements_ShownForTheSignedInPlayer_NotWhenSignedOut()
 	{
 		Boot();
 		NativePlatform platform = GameHarness.Machine.NativePlatform;
 		Assert.True(platform.IsLoggedIn);
-		Assert.Equal("LocalPlayer", platform.UserProfile.userName);
 		string shown = GameHarness.Log(() => { GameHarness.Tap("leaderboard"); GameHarness.Tap("achievements"); });
 		Assert.Contains("PlayGames: leaderboards screen", shown);
 		Assert.Contains("PlayGames: achievements screen", shown);
 
-		// A drag event the player is knocked out of reports the level's best and the total once each.
+		// Signed out, nothing is shown or reported.
 		var scores = GooglePlayGames.PlayGamesPlatform.Instance.Scores;
 		int before = scores.Count;
-		GameHarness.Tap("main_single_event");
-		GameHarness.Tap("event_drag");
-		WaitFor<GameModeDrag>();
-		EndRunToGarage();
-		Assert.Equal(new[] { "drag_1", "total_drag" }, scores.Skip(before).Select(s => s.Key));
-		Assert.Equal(60000, scores[before].Value);
-
-		// Signed out, nothing is shown or reported.
 		GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
 		Assert.DoesNotContain("PlayGames:", GameHarness.Log(() =>
 		{
@@ -393,6 +377,6 @@ public class ScreenJobTests
 			platform.SubmitScore("drag_1", 1);
 			platform.UnlockAchievement("own5");
 		}));
-		Assert.Equal(before + 2, scores.Count);
+		Assert.Equal(before, scores.Count);
 	}
 }

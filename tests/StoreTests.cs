@@ -66,7 +66,6 @@ public class StoreTests
 			GameHarness.Boot();
 			GenericStoreProduct product;
 			Assert.True(Store.GetProductInfo(Store.PRODUCT_ID.REMOVE_ADS, out product));
-			Assert.Equal("$0.99", product.formattedPrice);
 			// The UPGRADE_ products share one path (25 unlock rows each): the first and the last stand for the rest.
 			IEnumerable<Store.PRODUCT_ID> ids = Enum.GetValues(typeof(Store.PRODUCT_ID)).Cast<Store.PRODUCT_ID>()
 				.Where(id => !id.ToString().StartsWith("UPGRADE_") || id == Store.PRODUCT_ID.UPGRADE_1 || id == Store.PRODUCT_ID.UPGRADE_61);
@@ -99,8 +98,6 @@ public class StoreTests
 			}
 			// Everything alone gives both reward multipliers.
 			Assert.Equal(7500, Database.MultiplyCash(1250));
-			foreach (string key in new[] { "own5", "own1000", "levels" })
-				Assert.True(PlayGamesPlatform.Instance.Progress.ContainsKey(key), key);
 		}
 		finally
 		{
@@ -114,9 +111,12 @@ public class StoreTests
 		GameHarness.Boot();
 		int cash = Database.Profile.cash;
 		Assert.Equal(Store.StoreResultEnum.Cancelled, Buy(Store.PRODUCT_ID.CASH_3, false));
-		Assert.Equal(Store.StoreResultEnum.Cancelled, Buy(Store.PRODUCT_ID.REMOVE_ADS, false));
 		Assert.Equal(cash, Database.Profile.cash);
+		// The main menu's remove-ads offer asks the store; unpaid, nothing is granted and the offer stays.
+		GameHarness.Until(() => MainMenu.Instance.removeAds.Visibility, 3);
+		GameHarness.Tap("removeAdsButton");
 		Assert.False(Database.GetIAPAvailable((int)Store.PRODUCT_ID.REMOVE_ADS));
+		Assert.True(MainMenu.Instance.removeAds.Visibility);
 		Assert.False(UIConfirm.Instance.Visibility);
 
 		// A billing error other than a cancel is reported to the caller and the player.

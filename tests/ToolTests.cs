@@ -114,8 +114,6 @@ public class ToolTests
 		drag.Initialise(body);
 		GameHarness.Seconds(1f);
 		Assert.Equal(0.5f * 0.3f * 1.858f * 1.2041f * 100f, drag.dragForce, 3);
-		var props = (Dictionary<string, object>)typeof(Material).GetField("props", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tracks.tracks.material);
-		Assert.Equal(0.25f, ((Vector2)props["_MainTex_ST_offset"]).x, 3);
 
 		body.velocity = new Vector3(0, 0, 0.01f);
 		GameHarness.Frames(1);

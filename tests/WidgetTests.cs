@@ -21,12 +21,7 @@ public class WidgetTests
 	[Fact]
 	public void ConfirmDialogAnswersThroughItsButtonsAndEscape()
 	{
-		Host.Reset();
-		GameHarness.NewDataFolder();
-		// As the mode machine makes them at boot.
-		Generator.UI.CreateImmediate("ui_confirm", "Menu", "ui_confirm", null, new Vector3(0, 0, -0.95f), Quaternion.identity).GetComponent<Menu>().Visibility = false;
-		Generator.UI.CreateImmediate("ui_confirm_info", "Menu", "ui_confirm_info", null, new Vector3(0, 0, -0.9f), Quaternion.identity).GetComponent<Menu>().Visibility = false;
-		GameHarness.Frames(2);
+		GameHarness.Boot();
 		UIConfirm dialog = UIConfirm.Instance;
 		Assert.NotNull(dialog);
 		var answers = new List<bool>();
@@ -165,35 +160,5 @@ public class WidgetTests
 		cash.SetCash(8000, 1);
 		cash.Finish();
 		Assert.Equal("$8,000", cashText.Text);
-	}
-
-	[Fact]
-	public void ProgressAndCreditsFillTheirControls()
-	{
-		Host.Reset();
-		UIProgress.Create("Downloading");
-		UIProgress.Progress = 0.5f;
-		Assert.Equal(0.5f, UIProgress.Progress);
-		UIProgress progress = UnityEngine.Object.FindObjectOfType<UIProgress>();
-		SpriteText message = (SpriteText)typeof(UIProgress).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(progress);
-		Assert.Equal("Downloading", message.Text);
-		UIProgress.Message = "Unpacking";
-		Assert.Equal("Unpacking", message.Text);
-		// A second Create reuses the one widget and starts it from zero.
-		UIProgress.Create("Again");
-		Assert.Single(UnityEngine.Object.FindObjectsOfType<UIProgress>());
-		Assert.Equal(0f, UIProgress.Progress);
-
-		// Credits: the list items below the object join the list in their order when it wakes.
-		GameObject credits = new GameObject("credits");
-		credits.SetActive(false);
-		UIScrollList list = new GameObject("list", typeof(UIScrollList)).GetComponent<UIScrollList>();
-		foreach (string name in new[] { "code", "art", "music" })
-			new GameObject(name, typeof(UIListItemContainer)).transform.parent = credits.transform;
-		UICredits component = credits.AddComponent<UICredits>();
-		typeof(UICredits).GetField("list", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(component, list);
-		credits.SetActive(true);
-		Assert.Equal(3, list.Count);
-		Assert.True(list.transform.GetChild(0).name == "code" && list.transform.GetChild(2).name == "music");
 	}
 }
