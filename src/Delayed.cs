@@ -89,11 +89,6 @@ public class Delayed : MonoBehaviour
 		Run(entries.FindAll(e => e.owner == owner));
 	}
 
-	public static void RunAll(Action action)
-	{
-		RunKey(action);
-	}
-
 	public static void RunAll(Action<int> action)
 	{
 		RunKey(action);

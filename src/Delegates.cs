@@ -34,8 +34,6 @@ public enum UITimerEventEnum
 
 public enum TimerFormat
 {
-	MMSS,
-	SSmm
 }
 
 /// <summary>

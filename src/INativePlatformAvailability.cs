@@ -9,6 +9,5 @@ public interface INativePlatformAvailability
 	bool Login { get; }
 	bool Logout { get; }
 	bool Post { get; }
-	bool Profile { get; }
 	bool ProfilePicture { get; }
 }

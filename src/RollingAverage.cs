@@ -23,9 +23,4 @@ public class RollingAverage
 		sum += value;
 		next = (next + 1) % values.Length;
 	}
-
-	public float Average
-	{
-		get { return count == 0 ? 0f : sum / count; }
-	}
 }

@@ -67,7 +67,7 @@ public class MultiplayerJobTests
 				peer.SendReliableAll(new Ready());
 			}
 		};
-		UIMultiplayerSetup setup = UnityEngine.Object.FindObjectOfType<UIMultiplayerSetup>();
+		UIMultiplayerSetup setup = (UIMultiplayerSetup)UnityEngine.Object.FindObjectOfType(typeof(UIMultiplayerSetup));
 		Run(() => setup.SetupVisibility, 5);
 		// The host picks two levels: 1, then the next of the second slot.
 		GameHarness.Tap("level2_next");
@@ -82,7 +82,7 @@ public class MultiplayerJobTests
 
 		// Live: the game streams its truck's bodies; the peer's score tops the board.
 		peer.SendReliableAll(new Score { score = 5000 });
-		UIMultiScores board = UnityEngine.Object.FindObjectOfType<UIMultiScores>();
+		UIMultiScores board = (UIMultiScores)UnityEngine.Object.FindObjectOfType(typeof(UIMultiScores));
 		Run(() => got.OfType<RigidbodyPosition>().Any() && board.scores[0].Text.StartsWith("PEER"), 3);
 		Assert.EndsWith("5,000", board.scores[0].Text);
 		// The round runs out on the host's timer (lights, then 120 s).
@@ -91,7 +91,7 @@ public class MultiplayerJobTests
 		Assert.InRange(Time.time - begun, 120, 125);
 		Run(() => Last<End>() != null, 1);
 		int cash = Database.Profile.cash;
-		UIEndScreen end = UnityEngine.Object.FindObjectOfType<UIEndScreen>();
+		UIEndScreen end = (UIEndScreen)UnityEngine.Object.FindObjectOfType(typeof(UIEndScreen));
 		Run(() => end.Visibility && end.positions.item[1].cash.Text != "", 6);
 		Assert.Equal("PEER", end.positions.item[0].score.Text);
 		Assert.Equal("5,000", end.positions.item[0].points.Text);
@@ -122,7 +122,7 @@ public class MultiplayerJobTests
 		OpenTwoPlayers(true);
 		Run(() => UIConfirm.Instance != null && UIConfirm.Instance.bodyText.Text.Contains("selecting"), 5);
 		Assert.Equal(State.Selecting, Mode.State);
-		Assert.False(UnityEngine.Object.FindObjectOfType<UIMultiplayerSetup>().SetupVisibility);
+		Assert.False(((UIMultiplayerSetup)UnityEngine.Object.FindObjectOfType(typeof(UIMultiplayerSetup))).SetupVisibility);
 
 		peer.SendReliable(game, new Load { index = 0, levels = new int[] { 2, 0, 0 }, count = 1 });
 		Run(() => Last<Spawn>() != null, 5);
@@ -141,7 +141,7 @@ public class MultiplayerJobTests
 		Run(() => Mode.State == State.Playing, 2);
 		peer.SendReliableAll(new End());
 		Run(() => Mode.State == State.Finished && Last<Score>() != null, 2);
-		UIEndScreen end = UnityEngine.Object.FindObjectOfType<UIEndScreen>();
+		UIEndScreen end = (UIEndScreen)UnityEngine.Object.FindObjectOfType(typeof(UIEndScreen));
 		Run(() => end.Visibility, 5);
 		Assert.Equal(new[] { "HOST", "YOU" }, end.positions.item.Take(2).Select(i => i.score.Text).OrderBy(n => n));
 

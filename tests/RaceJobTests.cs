@@ -44,7 +44,7 @@ public class RaceJobTests
 	/// <summary>Drives every live heat of the event from the lights to the results, then taps on.</summary>
 	static void WinEvent(GameModeDrag drag)
 	{
-		UIEndDragRace race = UnityEngine.Object.FindObjectOfType<UIEndDragRace>();
+		UIEndDragRace race = (UIEndDragRace)UnityEngine.Object.FindObjectOfType(typeof(UIEndDragRace));
 		int heats = 0;
 		while (drag.State != GameModeDrag.GameModeDragState.FinalShown)
 		{
@@ -113,7 +113,7 @@ public class RaceJobTests
 		float go = Time.time;
 		GameHarness.Until(() => drag.State == GameModeDrag.GameModeDragState.DragFinished, 65);
 		Assert.InRange(Time.time - go, 59.9f, 60.2f);
-		UIEndDragRace race = UnityEngine.Object.FindObjectOfType<UIEndDragRace>();
+		UIEndDragRace race = (UIEndDragRace)UnityEngine.Object.FindObjectOfType(typeof(UIEndDragRace));
 		Assert.Equal("DNF", race.playerTime.Text);
 		Assert.Equal("YOU LOST!", race.winlose.Text);
 
@@ -162,7 +162,7 @@ public class RaceJobTests
 
 		int points = Truck.TrickController.Total;
 		Assert.True(points > LevelInfo.Current.maxFreestyleScore);
-		UIEndPositions positions = UnityEngine.Object.FindObjectOfType<UIEndScreen>().positions;
+		UIEndPositions positions = ((UIEndScreen)UnityEngine.Object.FindObjectOfType(typeof(UIEndScreen))).positions;
 		Assert.Equal("1st", positions.item[0].position.Text);
 		Assert.Equal(Truck.TruckInfo.displayName, positions.item[0].score.Text);
 		Assert.False(positions.first.gameObject.activeSelf);
@@ -264,7 +264,7 @@ public class RaceJobTests
 		Assert.True(UIPause.Visible);
 		GameHarness.Tap("end_run");
 		GameHarness.Until(() => GameModeFreestyle.State == GameModeFreestyle.GameModeFreestyleState.AddingScore, 2);
-		UIEndPositions positions = UnityEngine.Object.FindObjectOfType<UIEndScreen>().positions;
+		UIEndPositions positions = ((UIEndScreen)UnityEngine.Object.FindObjectOfType(typeof(UIEndScreen))).positions;
 		Assert.Equal("12th", positions.item[4].position.Text);
 		Assert.Equal("0", positions.item[4].points.Text);
 		Assert.Equal("1st", positions.first.position.Text);
@@ -288,7 +288,7 @@ public class RaceJobTests
 		string driving = Generator.Cameras.CurrentCamera().name;
 
 		GameHarness.Tap("ButtonScreenshot");
-		UIScreenshot photo = UnityEngine.Object.FindObjectOfType<UIScreenshot>();
+		UIScreenshot photo = (UIScreenshot)UnityEngine.Object.FindObjectOfType(typeof(UIScreenshot));
 		Assert.True(photo.Visibility);
 		Assert.False(UIButtonDrive.Instance.Visibility);
 		Assert.True(GameModeMachine.IsPaused);

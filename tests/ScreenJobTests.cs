@@ -51,7 +51,7 @@ public class ScreenJobTests
 		WaitFor<GameModeGarage>();
 	}
 
-	static UIChampionshipProgress Standings { get { return UnityEngine.Object.FindObjectOfType<UIChampionshipProgress>(); } }
+	static UIChampionshipProgress Standings { get { return (UIChampionshipProgress)UnityEngine.Object.FindObjectOfType(typeof(UIChampionshipProgress)); } }
 
 	static void OpenChampionship(string card)
 	{
@@ -208,7 +208,7 @@ public class ScreenJobTests
 		GameHarness.Tap("main_garage");
 		WaitFor<GameModeGarage>();
 		Assert.Equal(Database.Profile.truck, Generator.Trucks.PlayerTruck.TruckInfo.OID);
-		UIPurchaseEverything offer = UnityEngine.Object.FindObjectOfType<UIPurchaseEverything>();
+		UIPurchaseEverything offer = (UIPurchaseEverything)UnityEngine.Object.FindObjectOfType(typeof(UIPurchaseEverything));
 		Assert.False(offer.Visibility);
 
 		// Escape takes the offer down first; the garage stays.
@@ -245,7 +245,7 @@ public class ScreenJobTests
 
 		// Controls: the type picked, vibration and sensitivity are kept.
 		GameHarness.Tap("controls");
-		UIControls controls = UnityEngine.Object.FindObjectOfType<UIControls>();
+		UIControls controls = (UIControls)UnityEngine.Object.FindObjectOfType(typeof(UIControls));
 		SpriteText type = Field<UIButton3D>(controls, "changeType").transform.Find("title").GetComponent<SpriteText>();
 		Assert.Equal("TAP", type.Text);
 		GameHarness.Tap("type");
@@ -280,7 +280,7 @@ public class ScreenJobTests
 
 		// Performance: a changed slider is applied after a yes, and the main menu is rebuilt.
 		GameHarness.Tap("performance");
-		UIPerformance performance = UnityEngine.Object.FindObjectOfType<UIPerformance>();
+		UIPerformance performance = (UIPerformance)UnityEngine.Object.FindObjectOfType(typeof(UIPerformance));
 		Field<UISlider>(performance, "shadowQuality").Value = 0f;
 		GameHarness.Seconds(0.2f);
 		Assert.Equal("Off", Field<SpriteText>(performance, "shadowText").Text);

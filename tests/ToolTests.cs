@@ -77,9 +77,9 @@ public class ToolTests
 		GameHarness.Frames(1);
 
 		Assert.NotNull(flag.GetComponent<Rigidbody>());
-		Assert.Same(body, flag.hingeJoint.connectedBody);
-		Assert.Equal(new Vector3(0, 1, 0.05f), flag.hingeJoint.axis);
-		Assert.True(loose.hingeJoint.connectedBody == null);
+		Assert.Same(body, flag.GetComponent<HingeJoint>().connectedBody);
+		Assert.Equal(new Vector3(0, 1, 0.05f), flag.GetComponent<HingeJoint>().axis);
+		Assert.True(loose.GetComponent<HingeJoint>().connectedBody == null);
 	}
 
 	[Fact]
@@ -229,7 +229,7 @@ public class ToolTests
 	{
 		Host.Reset();
 		GameObject uiCamera = new GameObject("UICameraOrtho", typeof(Camera), typeof(UICameraOrtho));
-		uiCamera.camera.orthographic = true;
+		uiCamera.GetComponent<Camera>().orthographic = true;
 		uiCamera.transform.position = new Vector3(0, 0, -10);
 		var taps = new List<string>();
 		string[] names = { "play", "options", "world" };

@@ -174,7 +174,7 @@ public class WidgetTests
 		UIProgress.Create("Downloading");
 		UIProgress.Progress = 0.5f;
 		Assert.Equal(0.5f, UIProgress.Progress);
-		UIProgress progress = UnityEngine.Object.FindObjectOfType<UIProgress>();
+		UIProgress progress = (UIProgress)UnityEngine.Object.FindObjectOfType(typeof(UIProgress));
 		SpriteText message = (SpriteText)typeof(UIProgress).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(progress);
 		Assert.Equal("Downloading", message.Text);
 		UIProgress.Message = "Unpacking";
@@ -193,7 +193,7 @@ public class WidgetTests
 		UICredits component = credits.AddComponent<UICredits>();
 		typeof(UICredits).GetField("list", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(component, list);
 		credits.SetActive(true);
-		Assert.Equal(3, list.Count);
+		Assert.Equal(3, list.transform.childCount);
 		Assert.True(list.transform.GetChild(0).name == "code" && list.transform.GetChild(2).name == "music");
 	}
 }

@@ -8,7 +8,7 @@ namespace GameEntities
 	/// <summary>
 	/// The level of an upgrade, 0 (stock) to 4 (full power).
 	/// </summary>
-	public enum UpgradeIndex { Stock = 0, Stage1 = 1, Stage2 = 2, Stage3 = 3, Stage4 = 4 }
+	public enum UpgradeIndex { }
 
 	public enum EventInfoType { Drag, Freestyle, ON_TV }
 

@@ -9,11 +9,6 @@ namespace Generator
 	{
 		static List<UITimer> timers = new List<UITimer>();
 
-		public static void Add(UITimer timer)
-		{
-			timers.Add(timer);
-		}
-
 		public static void ManualUpdate()
 		{
 			timers.RemoveAll(t => t == null);

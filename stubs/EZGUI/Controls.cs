@@ -8,8 +8,6 @@ using UnityEngine;
 public interface IUIObject
 {
 	string name { get; }
-	GameObject gameObject { get; }
-	Transform transform { get; }
 	bool controlIsEnabled { get; set; }
 }
 
@@ -27,13 +25,12 @@ public struct POINTER_INFO
 public delegate void EZInputDelegate(ref POINTER_INFO ptr);
 public delegate void EZValueChangedDelegate(IUIObject obj);
 
-/// A sprite: it can be hidden (its renderer turned off), sized and coloured.
+/// A sprite: it can be hidden (its renderer turned off) and sized.
 [RequireComponent(typeof(MeshRenderer))]
 public class SpriteRoot : MonoBehaviour
 {
 	public float width = 1f;
 	public float height = 1f;
-	public Color color = Color.white;
 	bool hidden;
 
 	public bool IsHidden()
@@ -52,11 +49,6 @@ public class SpriteRoot : MonoBehaviour
 	{
 		width = w;
 		height = h;
-	}
-
-	public void SetColor(Color c)
-	{
-		color = c;
 	}
 }
 
@@ -164,24 +156,10 @@ public class UIScrollList : ControlBase
 
 	public float ScrollPosition { get; private set; }
 
-	public int Count
-	{
-		get { return items.Count; }
-	}
-
 	public void AddItem(UIListItemContainer item)
 	{
 		items.Add(item);
 		item.transform.parent = transform;
-	}
-
-	public void ClearList(bool destroy)
-	{
-		foreach (UIListItemContainer item in items)
-			if (destroy && item != null)
-				Destroy(item.gameObject);
-		items.Clear();
-		ScrollPosition = 0f;
 	}
 
 	// The scroll is not animated: the list is at the item at once.
@@ -196,12 +174,12 @@ public class EZScreenPlacement : MonoBehaviour
 {
 	public enum HORIZONTAL_ALIGN
 	{
-		NONE, SCREEN_LEFT, SCREEN_RIGHT, SCREEN_CENTER, OBJECT
+		NONE, SCREEN_LEFT, SCREEN_RIGHT, SCREEN_CENTER
 	}
 
 	public enum VERTICAL_ALIGN
 	{
-		NONE, SCREEN_TOP, SCREEN_BOTTOM, SCREEN_CENTER, OBJECT
+		NONE, SCREEN_TOP, SCREEN_BOTTOM, SCREEN_CENTER
 	}
 
 	[Serializable]

@@ -24,9 +24,6 @@ namespace GoogleMobileAds.Api
 
 	public interface IDefaultInAppPurchaseProcessor
 	{
-		void ProcessCompletedInAppPurchase(IInAppPurchaseResult result);
-		bool IsValidPurchase(string sku);
-		string AndroidPublicKey { get; }
 	}
 
 	public class InterstitialAd

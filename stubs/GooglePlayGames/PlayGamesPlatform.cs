@@ -27,12 +27,9 @@ namespace GooglePlayGames
 	{
 		public string userName { get { return "LocalPlayer"; } }
 		public string id { get { return "local-player"; } }
-		public bool isFriend { get { return false; } }
-		public UserState state { get { return UserState.Online; } }
 		public Texture2D image { get { return null; } }
 		public IUserProfile[] friends { get; } = new IUserProfile[0];
 		public bool authenticated { get; internal set; }
-		public bool underage { get { return false; } }
 
 		public void Authenticate(Action<bool> callback)
 		{
@@ -98,16 +95,6 @@ namespace GooglePlayGames
 		}
 
 		public void Authenticate(Action<bool> callback)
-		{
-			user.Authenticate(callback);
-		}
-
-		public void Authenticate(Action<bool> callback, bool silent)
-		{
-			user.Authenticate(callback);
-		}
-
-		public void Authenticate(ILocalUser unused, Action<bool> callback)
 		{
 			user.Authenticate(callback);
 		}

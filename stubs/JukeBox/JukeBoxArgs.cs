@@ -8,10 +8,6 @@ namespace CorruptedSmileStudio.JukeBox
 	{
 		public string title;
 
-		public JukeBoxArgs()
-		{
-		}
-
 		public JukeBoxArgs(string title)
 		{
 			this.title = title;

@@ -102,7 +102,7 @@ namespace Prime31
 	{
 		public enum GooglePurchaseState
 		{
-			Purchased, Canceled, Refunded
+			Purchased
 		}
 
 		public string productId;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application (a release build on an Android phone), PlayerPrefs (a file), Screen, Time, Debug (standard output), QualitySettings, Handheld.
+// Stand-in for the Unity engine: Application (a release build on an Android phone), PlayerPrefs (a file), Screen, Time, Debug (standard output), QualitySettings.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20, WP8Player = 26 }
+	public enum RuntimePlatform { Android = 11, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Application
@@ -24,7 +24,6 @@ namespace UnityEngine
 		}
 
 		public static string persistentDataPath { get { return dataDir; } }
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isMobilePlatform { get { return true; } }
@@ -83,9 +82,6 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
 		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
 		public static void Save()
 		{
 			var sb = new StringBuilder();
@@ -101,7 +97,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
 	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class Screen
@@ -170,37 +166,22 @@ namespace UnityEngine
 			Console.Out.WriteLine(prefix + s.Replace("\r", "").Replace("\n", " | "));
 		}
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
-		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
 		public static void LogException(Exception exception) { LogException(exception, null); }
 		public static void LogException(Exception exception, Object context)
 		{
 			string at = exception.StackTrace == null ? "" : exception.StackTrace.Trim().Split('\n')[0].Trim();
 			Write("Exception: ", exception.GetType().Name + ": " + exception.Message + (at.Length > 0 ? " (" + at + ")" : ""));
 		}
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
 	}
 
 	public static class QualitySettings
 	{
 		static int level = 3;
-		public static int GetQualityLevel() { return level; }
 		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, 5); }
 		public static float shadowDistance { get; set; } = 40f;
-	}
-
-	public static class Handheld
-	{
-		public static void Vibrate() { Debug.Log("Handheld.Vibrate"); }
 	}
 }

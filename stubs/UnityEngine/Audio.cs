@@ -19,14 +19,12 @@ namespace UnityEngine
 			get { return startedAt >= 0 && clip != null && (loop || Time.timeExact - startedAt < clip.length / System.Math.Max(0.01f, System.Math.Abs(pitch))); }
 		}
 		public void Play() { startedAt = Time.timeExact; }
-		public void Stop() { startedAt = -1; }
 		public void Pause() { startedAt = -1; }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
 	}
 
 	public class AudioListener : Behaviour
 	{
-		public static float volume { get; set; } = 1f;
 		public static bool pause { get; set; }
 	}
 }

@@ -151,13 +151,6 @@ namespace UnityEngine
 			foreach (Invocation v in invokes)
 				if (v.owner == (object)owner && (name == null || v.name == name)) v.cancelled = true;
 		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string name)
-		{
-			foreach (Invocation v in invokes)
-				if (!v.cancelled && v.owner == (object)owner && (name == null || v.name == name)) return true;
-			return false;
-		}
 	}
 
 	/// <summary>Downloads from file:// paths and loopback http (127.0.0.1, localhost); any other address fails.</summary>
@@ -169,8 +162,6 @@ namespace UnityEngine
 		byte[] data;
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -210,8 +201,6 @@ namespace UnityEngine
 		}
 
 		public string url { get; private set; }
-		public bool isDone { get { return task == null || task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { WaitDone(); return err; } }
 		public byte[] bytes { get { WaitDone(); return data ?? new byte[0]; } }
 		public string text { get { WaitDone(); return data == null ? "" : Encoding.UTF8.GetString(data); } }
@@ -229,56 +218,17 @@ namespace UnityEngine
 			if (!tex.LoadImage(bytes)) tex.Resize(8, 8);
 		}
 		public void Dispose() { }
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 	}
 
 	public class WWWForm
 	{
 		readonly List<KeyValuePair<string, byte[]>> fields = new List<KeyValuePair<string, byte[]>>();
 		readonly List<string[]> files = new List<string[]>();
-		readonly string boundary = "----UnityStandInBoundary";
 
-		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, byte[]>(fieldName, Encoding.UTF8.GetBytes(value ?? ""))); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
 		{
 			fields.Add(new KeyValuePair<string, byte[]>(fieldName, contents));
 			files.Add(new[] { fieldName, fileName ?? "file.dat", mimeType ?? "application/octet-stream" });
-		}
-		public Dictionary<string, string> headers
-		{
-			get
-			{
-				return new Dictionary<string, string> { { "Content-Type", files.Count > 0 ? "multipart/form-data; boundary=" + boundary : "application/x-www-form-urlencoded" } };
-			}
-		}
-		public byte[] data
-		{
-			get
-			{
-				var ms = new MemoryStream();
-				if (files.Count == 0)
-				{
-					var sb = new StringBuilder();
-					foreach (var f in fields)
-						sb.Append(sb.Length > 0 ? "&" : "").Append(Uri.EscapeDataString(f.Key)).Append('=').Append(Uri.EscapeDataString(Encoding.UTF8.GetString(f.Value)));
-					return Encoding.UTF8.GetBytes(sb.ToString());
-				}
-				foreach (var f in fields)
-				{
-					string[] file = files.Find(x => x[0] == f.Key);
-					string head = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"" +
-						(file != null ? "; filename=\"" + file[1] + "\"\r\nContent-Type: " + file[2] : "") + "\r\n\r\n";
-					byte[] h = Encoding.UTF8.GetBytes(head);
-					ms.Write(h, 0, h.Length);
-					ms.Write(f.Value, 0, f.Value.Length);
-					ms.Write(Encoding.UTF8.GetBytes("\r\n"), 0, 2);
-				}
-				byte[] end = Encoding.UTF8.GetBytes("--" + boundary + "--\r\n");
-				ms.Write(end, 0, end.Length);
-				return ms.ToArray();
-			}
 		}
 	}
 }

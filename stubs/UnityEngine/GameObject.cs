@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: GameObject (components, activation, tags, layers, Find, messages).
+// Stand-in for the Unity engine: GameObject (components, activation, tags, layers, Find).
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +11,6 @@ namespace UnityEngine
 		bool selfActive = true;
 		Transform tr;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { Host.Register(this); }
 		public GameObject(string name, params Type[] components) : this(name)
 		{
@@ -47,7 +46,6 @@ namespace UnityEngine
 			selfActive = value;
 			Host.RefreshHierarchy(this);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public Component AddComponent(Type type)
 		{
@@ -61,7 +59,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(Resources.FindType(className)); }
 
 		public Component GetComponent(Type type)
 		{
@@ -73,12 +70,6 @@ namespace UnityEngine
 			foreach (Component c in components) if (c is T t) return t;
 			return default(T);
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components) if (c.GetType().Name == type || c.GetType().FullName == type) return c;
-			return null;
-		}
-		public Component[] GetComponents(Type type) { return (Component[])Collect(type, false, true); }
 		public T[] GetComponents<T>() { return (T[])Collect(typeof(T), false, true); }
 		public Component GetComponentInChildren(Type type)
 		{
@@ -86,8 +77,6 @@ namespace UnityEngine
 			return a.Length > 0 ? (Component)a.GetValue(0) : null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return (Component[])Collect(type, true, includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return (T[])Collect(typeof(T), true, includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return (T[])Collect(typeof(T), true, false); }
 		Array Collect(Type type, bool children, bool includeInactive)
 		{
@@ -105,16 +94,6 @@ namespace UnityEngine
 			if (children) foreach (Transform t in tr.ChildList()) t.go.CollectInto(type, true, includeInactive, list);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour mb && Host.CallByName(mb, methodName, value)) any = true;
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
 		public static GameObject Find(string name)
 		{
 			if (name.Contains("/"))
@@ -131,30 +110,5 @@ namespace UnityEngine
 			foreach (GameObject g in Host.Objects()) if (g.name == name && g.activeInHierarchy) return g;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject g in Host.Objects()) if (g.tag == tag && g.activeInHierarchy) return g;
-			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var list = new List<GameObject>();
-			foreach (GameObject g in Host.Objects()) if (g.tag == tag && g.activeInHierarchy) list.Add(g);
-			return list.ToArray();
-		}
-		// Unity 4 shortcuts
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public HingeJoint hingeJoint { get { return GetComponent<HingeJoint>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 	}
-
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

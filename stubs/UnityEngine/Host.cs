@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	/// <summary>The entry the start and the tests call: step frames, reset the scene, pause and quit.</summary>
+	/// <summary>The entry the start and the tests call: step frames, reset the scene and quit.</summary>
 	public static class Host
 	{
 		public const float FrameTime = 1f / 60f;
@@ -119,13 +119,6 @@ namespace UnityEngine
 			Random.InitState(0);
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to every script on an active object.</summary>
-		public static void Pause(bool paused)
-		{
-			foreach (MonoBehaviour b in behaviours.ToArray())
-				if (b.awoken && Object.Alive(b) && b.go.activeInHierarchy) Call(b, b.cb.OnApplicationPause, paused);
-		}
-
 		/// <summary>Sends OnApplicationQuit to every script.</summary>
 		public static void Quit()
 		{
@@ -154,7 +147,7 @@ namespace UnityEngine
 		// ---- life cycle ----
 		internal sealed class Callbacks
 		{
-			public MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDestroy, OnApplicationPause, OnApplicationQuit;
+			public MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDestroy, OnApplicationQuit;
 		}
 		static readonly Dictionary<Type, Callbacks> callbacks = new Dictionary<Type, Callbacks>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();

@@ -1,19 +1,16 @@
-// Stand-in for the Unity engine: Input, fed by the host or a test for the next frame (keys, axes, touches, acceleration).
+// Stand-in for the Unity engine: Input, fed by the host or a test for the next frame (keys, axes, touches).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -47,8 +44,6 @@ namespace UnityEngine
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 		/// <summary>These touches are seen on the next frame only.</summary>
 		public static void SetTouches(params Touch[] touches) { queuedTouches = touches; }
-		public static void SetAcceleration(Vector3 value) { accel = value; }
-		public static void SetDeviceOrientation(DeviceOrientation value) { orientation = value; }
 
 		internal static void NextFrame()
 		{
@@ -84,10 +79,7 @@ namespace UnityEngine
 		}
 		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static Vector3 mousePosition { get { return current.Length > 0 ? (Vector3)current[0].position : Vector3.zero; } }
 
 		public static int touchCount { get { return current.Length; } }
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }

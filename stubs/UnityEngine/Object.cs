@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal bool destroyed, dying;
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
-		public int GetInstanceID() { return m_InstanceID; }
 		internal void NewId() { m_InstanceID = ++nextId; destroyed = dying = false; }
 		public override string ToString() { return (name ?? "") + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return m_InstanceID; }
@@ -40,15 +39,12 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target) { }
 
 		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, null); }
 
 		public static Object FindObjectOfType(Type type)
 		{
 			foreach (Object o in Host.FindAll(type, true)) return o;
 			return null;
 		}
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			var found = new List<Object>(Host.FindAll(type, false));
@@ -75,7 +71,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		string content;
-		public TextAsset() { content = ""; }
 		internal TextAsset(string text, byte[] data) { content = text; bytes = data; }
 		public string text { get { return content; } }
 		public byte[] bytes { get; private set; }
@@ -83,19 +78,11 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
 }

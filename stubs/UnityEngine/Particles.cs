@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: particle data holders (ParticleSystem, legacy ParticleEmitter and Particle) and Animation; nothing is emitted or animated.
+// Stand-in for the Unity engine: particle data holders (ParticleSystem, legacy ParticleEmitter and Particle); nothing is emitted.
 namespace UnityEngine
 {
 	public class ParticleSystem : Component
@@ -8,12 +8,10 @@ namespace UnityEngine
 		public bool isPaused { get { return paused; } }
 		public void Play() { playing = true; paused = false; }
 		public void Pause() { if (playing) paused = true; }
-		public void Stop() { playing = paused = false; }
 	}
 
 	public struct Particle
 	{
-		public Vector3 position { get; set; }
 		public Vector3 velocity { get; set; }
 		public float angularVelocity { get; set; }
 	}
@@ -25,15 +23,5 @@ namespace UnityEngine
 		public bool emit { get; set; } = true;
 		/// <summary>A copy, as in Unity; assign the array back to change the particles.</summary>
 		public Particle[] particles { get { return (Particle[])list.Clone(); } set { list = (Particle[])value.Clone(); } }
-	}
-
-	public class Animation : Behaviour
-	{
-		string current;
-		public bool isPlaying { get { return current != null; } }
-		public bool Play() { current = ""; return true; }
-		public bool Play(string animation) { current = animation; return true; }
-		public bool IsPlaying(string name) { return current == name; }
-		public void Stop() { current = null; }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: rendering data holders (Renderer, Material, Shader, Texture2D with a real pixel array and PNG, Mesh, Camera, Light, TextMesh, GUI); nothing is drawn.
+// Stand-in for the Unity engine: rendering data holders (Renderer, Material, Shader, Texture2D with a real pixel array and PNG, Mesh, Camera, TextMesh, GUI); nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,11 +26,6 @@ namespace UnityEngine
 				return mats[0];
 			}
 			set { sharedMaterial = value; instanced = true; }
-		}
-		public Material[] materials
-		{
-			get { if (!instanced) Instance(); return (Material[])mats.Clone(); }
-			set { mats = (Material[])value.Clone(); instanced = true; }
 		}
 		bool instanced;
 		void Instance()
@@ -64,19 +59,15 @@ namespace UnityEngine
 			props = new Dictionary<string, object>(source.props);
 		}
 		public Shader shader { get; set; }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		T Get<T>(string key, T fallback) { object v; return props.TryGetValue(key, out v) ? (T)v : fallback; }
 		public void SetColor(string propertyName, Color color) { props[propertyName] = color; }
-		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
-		public void SetFloat(string propertyName, float value) { props[propertyName] = value; }
-		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
 		public void SetTexture(string propertyName, Texture texture) { props[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { props[propertyName + "_ST_offset"] = offset; }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
@@ -106,11 +97,7 @@ namespace UnityEngine
 			pixels = new Color[w * h];
 			return true;
 		}
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Resize(width, height); }
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = color; }
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
 		public void Apply() { }
 		/// <summary>Nothing is drawn, so the screen reads as black.</summary>
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
@@ -185,30 +172,19 @@ namespace UnityEngine
 		}
 	}
 
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView { get; set; } = 60f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public float aspect { get { return pixelWidth / (float)pixelHeight; } }
 		public int pixelWidth { get { return Math.Max(1, (int)(Screen.width * rect.width)); } }
 		public int pixelHeight { get { return Math.Max(1, (int)(Screen.height * rect.height)); } }
-		/// <summary>The enabled camera tagged MainCamera on an active object.</summary>
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in allCameras) if (c.go.tag == "MainCamera") return c;
-				return null;
-			}
-		}
 		public static Camera[] allCameras
 		{
 			get
@@ -235,25 +211,15 @@ namespace UnityEngine
 		}
 	}
 
-	public class Light : Behaviour
-	{
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
-	}
-
 	public class TextMesh : Component
 	{
 		public string text { get; set; } = "";
-		public Color color { get; set; } = Color.white;
-		public int fontSize { get; set; }
 	}
 
 	// ---- immediate-mode GUI: nothing is drawn, no button is ever pressed ----
 	public class GUIContent
 	{
 		public string text;
-		public Texture image;
-		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
 	}
 	public class GUIStyle { public int fontSize { get; set; } }
@@ -267,7 +233,6 @@ namespace UnityEngine
 		public static GUISkin skin { get; set; } = new GUISkin();
 		public static Color color { get; set; } = Color.white;
 		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
 		public static bool Button(Rect position, GUIContent content) { return false; }
 		public static string TextArea(Rect position, string text) { return text; }
 		public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue) { return value; }

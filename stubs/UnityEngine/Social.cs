@@ -12,34 +12,25 @@ namespace UnityEngine
 			set { active = value; }
 		}
 		public static SocialPlatforms.ILocalUser localUser { get { return Active.localUser; } }
-		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
-		public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
-		public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
-		public static void ShowLeaderboardUI() { Active.ShowLeaderboardUI(); }
 	}
 }
 
 namespace UnityEngine.SocialPlatforms
 {
 	public enum TimeScope { Today, Week, AllTime }
-	public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
 
 	public interface IUserProfile
 	{
 		string userName { get; }
 		string id { get; }
-		bool isFriend { get; }
-		UserState state { get; }
 		Texture2D image { get; }
 	}
 
 	public interface ILocalUser : IUserProfile
 	{
 		void Authenticate(Action<bool> callback);
-		void LoadFriends(Action<bool> callback);
 		IUserProfile[] friends { get; }
 		bool authenticated { get; }
-		bool underage { get; }
 	}
 
 	public interface ISocialPlatform
@@ -49,16 +40,12 @@ namespace UnityEngine.SocialPlatforms
 		void ReportScore(long score, string board, Action<bool> callback);
 		void ShowAchievementsUI();
 		void ShowLeaderboardUI();
-		void Authenticate(ILocalUser user, Action<bool> callback);
-		void LoadFriends(ILocalUser user, Action<bool> callback);
 	}
 
 	public class UserProfile : IUserProfile
 	{
 		public string userName { get; set; } = "Player";
 		public string id { get; set; } = "0";
-		public bool isFriend { get; set; }
-		public UserState state { get; set; } = UserState.Online;
 		public Texture2D image { get; set; }
 	}
 
@@ -68,14 +55,12 @@ namespace UnityEngine.SocialPlatforms
 		public LocalUser() { userName = "Local Player"; id = "local-player"; image = new Texture2D(2, 2); }
 		public IUserProfile[] friends { get; private set; } = new IUserProfile[0];
 		public bool authenticated { get; private set; }
-		public bool underage { get { return false; } }
 		public void Authenticate(Action<bool> callback)
 		{
 			authenticated = true;
 			Debug.Log("Social: " + userName + " signed in");
 			if (callback != null) callback(true);
 		}
-		public void LoadFriends(Action<bool> callback) { if (callback != null) callback(authenticated); }
 	}
 
 	/// <summary>Unity's default platform: reports go to the log and succeed once the user is signed in.</summary>
@@ -95,8 +80,6 @@ namespace UnityEngine.SocialPlatforms
 		}
 		public void ShowAchievementsUI() { Debug.Log("Social: achievements UI"); }
 		public void ShowLeaderboardUI() { Debug.Log("Social: leaderboard UI"); }
-		public void Authenticate(ILocalUser localUser, Action<bool> callback) { localUser.Authenticate(callback); }
-		public void LoadFriends(ILocalUser localUser, Action<bool> callback) { localUser.LoadFriends(callback); }
 	}
 }
 
@@ -105,6 +88,5 @@ namespace UnityEngine.SocialPlatforms.GameCenter
 	public class GameCenterPlatform : Local
 	{
 		public static void ShowLeaderboardUI(string leaderboardID, TimeScope timeScope) { Debug.Log("GameCenter: leaderboard " + leaderboardID + " (" + timeScope + ")"); }
-		public static void ShowDefaultAchievementCompletionBanner(bool value) { }
 	}
 }
