@@ -143,7 +143,10 @@ namespace Multiplayer
 			if (closed == false && ConnectionCompleted == false && waitMinutes > 0 && askAt > 0 && now > askAt)
 			{
 				askAt = 0;
-				OnAsk?.Invoke("No other players have been found yet. Keep waiting?", "WAIT", "QUIT", KeepWaiting);
+				if (OnAsk != null)
+				{
+					OnAsk("No other players have been found yet. Keep waiting?", "WAIT", "QUIT", KeepWaiting);
+				}
 			}
 			Frame frame;
 			for (int n = frames.Count; n > 0 && closed == false && frames.TryDequeue(out frame); n--)
@@ -157,7 +160,10 @@ namespace Multiplayer
 			else
 			{
 				Disconnect();
-				OnClose?.Invoke();
+				if (OnClose != null)
+				{
+					OnClose();
+				}
 			}
 		}
 
@@ -222,25 +228,44 @@ namespace Multiplayer
 					break;
 				case Kind.Refuse:
 					Disconnect();
-					OnError?.Invoke(Encoding.UTF8.GetString(frame.data));
+					if (OnError != null)
+					{
+						OnError(Encoding.UTF8.GetString(frame.data));
+					}
 					break;
 				case Kind.Waiting:
-					OnWaiting?.Invoke(string.Format("Looking for players... {0} of {1} have joined.", frame.a, players));
+					if (OnWaiting != null)
+					{
+						OnWaiting(string.Format("Looking for players... {0} of {1} have joined.", frame.a, players));
+					}
 					break;
 				case Kind.Start:
 					participants = Encoding.UTF8.GetString(frame.data).Split(',').Select(long.Parse).ToArray();
 					ConnectionCompleted = true;
-					OnStarting?.Invoke(participants);
+					if (OnStarting != null)
+					{
+						OnStarting(participants);
+					}
 					break;
 				case Kind.Data:
 					if (IsServer && frame.from != null)
+					{
 						Route(frame.from.id, frame.a, frame.data);
+					}
 					else
-						OnMessage?.Invoke(frame.a, Unpack(frame.data));
+					{
+						if (OnMessage != null)
+						{
+							OnMessage(frame.a, Unpack(frame.data));
+						}
+					}
 					break;
 				case Kind.Left:
 					participants = participants.Where(p => p != frame.a).ToArray();
-					OnPeerDisconnected?.Invoke(frame.a, (int)frame.b);
+					if (OnPeerDisconnected != null)
+					{
+						OnPeerDisconnected(frame.a, (int)frame.b);
+					}
 					break;
 				case Kind.Ping:
 					Send(frame.from, Kind.Pong, frame.a, 0, null);
@@ -288,9 +313,19 @@ namespace Multiplayer
 			{
 				Disconnect();
 				if (ConnectionCompleted)
-					OnPeerDisconnected?.Invoke(participants[0], 0);
+				{
+					if (OnPeerDisconnected != null)
+					{
+						OnPeerDisconnected(participants[0], 0);
+					}
+				}
 				else
-					OnError?.Invoke("Lost the connection to the match.");
+				{
+					if (OnError != null)
+					{
+						OnError("Lost the connection to the match.");
+					}
+				}
 			}
 			else if (peers.Remove(peer))
 			{
@@ -386,11 +421,27 @@ namespace Multiplayer
 
 		static void Write(BinaryWriter writer, Type type, object value)
 		{
-			if (type == typeof(int)) writer.Write((int)value);
-			else if (type == typeof(float)) writer.Write((float)value);
-			else if (type == typeof(bool)) writer.Write((bool)value);
-			else if (type.IsValueType == false && value == null) writer.Write(false);
-			else if (type == typeof(string)) { writer.Write(true); writer.Write((string)value); }
+			if (type == typeof(int))
+			{
+				writer.Write((int)value);
+			}
+			else if (type == typeof(float))
+			{
+				writer.Write((float)value);
+			}
+			else if (type == typeof(bool))
+			{
+				writer.Write((bool)value);
+			}
+			else if (type.IsValueType == false && value == null)
+			{
+				writer.Write(false);
+			}
+			else if (type == typeof(string))
+			{
+				writer.Write(true);
+				writer.Write((string)value);
+			}
 			else if (type == typeof(int[]))
 			{
 				writer.Write(true);
@@ -399,7 +450,10 @@ namespace Multiplayer
 			}
 			else
 			{
-				if (type.IsValueType == false) writer.Write(true);
+				if (type.IsValueType == false)
+				{
+					writer.Write(true);
+				}
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
 					Write(writer, field.FieldType, field.GetValue(value));
 			}
@@ -407,11 +461,26 @@ namespace Multiplayer
 
 		static object Read(BinaryReader reader, Type type)
 		{
-			if (type == typeof(int)) return reader.ReadInt32();
-			if (type == typeof(float)) return reader.ReadSingle();
-			if (type == typeof(bool)) return reader.ReadBoolean();
-			if (type.IsValueType == false && reader.ReadBoolean() == false) return null;
-			if (type == typeof(string)) return reader.ReadString();
+			if (type == typeof(int))
+			{
+				return reader.ReadInt32();
+			}
+			if (type == typeof(float))
+			{
+				return reader.ReadSingle();
+			}
+			if (type == typeof(bool))
+			{
+				return reader.ReadBoolean();
+			}
+			if (type.IsValueType == false && reader.ReadBoolean() == false)
+			{
+				return null;
+			}
+			if (type == typeof(string))
+			{
+				return reader.ReadString();
+			}
 			if (type == typeof(int[]))
 			{
 				int[] values = new int[reader.ReadInt32()];
