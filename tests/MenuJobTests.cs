@@ -46,12 +46,10 @@ public class MenuJobTests
 		GameHarness.Frames(10);
 	}
 
-	/// <summary>A boot on a new data folder, or again on the same one.</summary>
-	static void Start(bool newData = true)
+	/// <summary>A boot on a new data folder.</summary>
+	static void Start()
 	{
-		if (newData)
-			GameHarness.NewDataFolder();
-		GameHarness.Start();
+		GameHarness.Boot();
 	}
 
 	static string ConfirmTitle { get { return UIConfirm.Instance.titleText.Text; } }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameEntities;
-using GooglePlayGames;
 using Prime31;
 using UnityEngine;
 using Xunit;
