@@ -191,6 +191,7 @@ public class AdvertAdMob : AdvertPlatform
 
     public override bool ShowInterstitial(InterstitialType type)
     {
+        bool shown = false;
         if (type == InterstitialType.Quit)
         {
             if (interstitialAdQuit == null)
@@ -200,6 +201,7 @@ public class AdvertAdMob : AdvertPlatform
             if (interstitialAdQuit.IsLoaded())
             {
                 interstitialAdQuit.Show();
+                shown = true;
             }
         }
         else
@@ -208,13 +210,14 @@ public class AdvertAdMob : AdvertPlatform
             if (interstitialAd != null && interstitialAd.IsLoaded())
             {
                 interstitialAd.Show();
+                shown = true;
                 // Dropping the shown ad lets the next PreloadInterstitial create and load a fresh
                 // one.
                 interstitialAd = null;
             }
         }
 
-        return true;
+        return shown;
     }
 
     public override void PreloadInterstitial()
@@ -223,6 +226,10 @@ public class AdvertAdMob : AdvertPlatform
         if (interstitialAd == null)
         {
             interstitialAd = CreateInterstitial(interstitialUnitIdStandard);
+        }
+        if (interstitialAdQuit == null)
+        {
+            interstitialAdQuit = CreateInterstitial(interstitialUnitIdQuit);
         }
     }
 
@@ -244,6 +251,7 @@ public class AdvertAdMob : AdvertPlatform
         {
             interstitialReady = false;
             interstitialAd.Destroy();
+            interstitialAd = null;
         }
     }
 }

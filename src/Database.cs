@@ -405,21 +405,18 @@ public static class Database
         if (SIAQODB != null && profile != null)
 		{			
 			try {	
+				// The profile is stored before the Flush, so this save writes it to disk.
+				Database.StoreObject(profile);
 				SIAQODB.Flush();
 				return;
 			}
 			catch(Exception ex) {
 				Debug.Log("SIAQODB already open " + ex.Message);
 			}
-            finally {
-                // finally runs even after the return above, so the profile is stored on every pass
-                // through this branch, and that store happens after the Flush.
-                Database.StoreObject(profile);
-			}
 		}
 		
-		// Reached only when the database or profile is missing or Flush threw, because the
-		// successful path returns inside try.
+		// Reached only when the database or profile is missing or the store or Flush threw,
+		// because the successful path returns inside try.
 		BugsnagDetails();
 	}
 	
@@ -1296,10 +1293,13 @@ public static class Database
 			if(tmp != null) {
 				tmp = tmp.OrderByDescending(c => c.points).ToArray();
 				Trucks(tmp, out results);
-				for(int i = 0; i < tmp.Length; i++)
+				// Trucks come back in catalogue order, so each one takes its own entrant's values.
+				for(int i = 0; i < results.Length; i++)
 				{
-					results[i].difficulty = tmp[i].difficulty;
-					results[i].prevDifficulty = tmp[i].prevDifficulty;
+					int truck = results[i].OID;
+					ChampionshipEntrant entrant = tmp.First(c => c.truck == truck);
+					results[i].difficulty = entrant.difficulty;
+					results[i].prevDifficulty = entrant.prevDifficulty;
 				}
 			}
 			else {
@@ -1336,10 +1336,12 @@ public static class Database
 			
 			if(tmpEntrants.Count != 0) {
 				Trucks(tmpEntrants.ToArray(), out results);
-				for(int i = 0; i < tmpEntrants.Count; i++)
+				for(int i = 0; i < results.Length; i++)
 				{
-					results[i].difficulty = tmpEntrants[i].difficulty;
-					results[i].prevDifficulty = tmpEntrants[i].prevDifficulty;
+					int truck = results[i].OID;
+					ChampionshipEntrant entrant = tmpEntrants.First(c => c.truck == truck);
+					results[i].difficulty = entrant.difficulty;
+					results[i].prevDifficulty = entrant.prevDifficulty;
 				}
 				
 			}
@@ -1353,7 +1355,7 @@ public static class Database
 	
 	/// <summary>
 	/// With includeUpgrades, truck 1 is returned unless both a truck unlock and an upgrade unlock
-	/// exist. Without it, at least one TruckUnlocked row must exist, or purchase is null.
+	/// exist. Without it, truck 1 is returned when no TruckUnlocked row exists.
 	/// </summary>
 	public static bool FindLastTruckPurchased(bool includeUpgrades, out TruckInfo result)
 	{
@@ -1377,7 +1379,8 @@ public static class Database
 		else
 		{
 			TruckUnlocked purchase = SIAQODB.Query<TruckUnlocked>().OrderByDescending(t => t.unlockTime).FirstOrDefault();
-			purchased = purchase.truck;
+			if(purchase != null)
+				purchased = purchase.truck;
 		}
 				
 		Truck(purchased, out result);
@@ -1734,7 +1737,7 @@ public static class Database
     {
         TruckUnlocked t = new TruckUnlocked();
         t.truck = truck;
-        t.unlockTime = Time.time;
+        t.unlockTime = DateTime.UtcNow.ToBinary();
         t.iapIdent = iapIdent;
 
         StoreObject(t);
@@ -1832,9 +1835,8 @@ public static class Database
         n.iapIdent = iapIdent;
         StoreObject(n);
 
-        // This compares the stored unlock rows with the LevelInfo rows in the database, not with
-        // DatabaseAssets.AllLevels.
-        if (SIAQODB.Count<LevelUnlocked>() == SIAQODB.Count<LevelInfo>())
+        // The levels unlocked, each counted once, are compared with the catalogue.
+        if (SIAQODB.Query<LevelUnlocked>().Select(l => l.level).Distinct().Count() == DatabaseAssets.AllLevels.Count)
         {
             GameModeMachine.Instance.NativePlatform.UnlockAchievement(Scoring.GetKey("LEVELS"));
         }

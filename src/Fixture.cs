@@ -373,7 +373,7 @@ public partial class Fixture
 
 	public float FindAverageResult(int truck)
 	{
-		if(allResults == null || allResults.Count == 0)
+		if(allResults == null || !allResults.Any(x => x.truck == truck))
 				return 0;
 
 		return 
@@ -420,7 +420,7 @@ public partial class Fixture
 	public DragResult FindBestResult(int truck)
 	{
 		if(allResults == null || allResults.Count == 0)
-				return  new DragResult();
+				return  null;
 
 		DragResult best = null;
 		float time = float.MaxValue;

@@ -21,7 +21,11 @@ public class NativePlatform {
 		}
 
 		platform = new NativePlatformNone();
-		platform = new NativePlatformGPG();
+		if (Application.platform == RuntimePlatform.Android) {
+			platform = new NativePlatformGPG();
+		} else if (Application.platform == RuntimePlatform.IPhonePlayer) {
+			platform = new NativePlatformApple();
+		}
 	}
 	
 	public bool IsAuthenticated {
@@ -177,7 +181,8 @@ public class NativePlatform {
 			return;
 		}
 
-		platform.ReportAchievementProgress(achievementID, 100, callback);
+		// Progress 0 reveals a hidden achievement without completing it.
+		platform.ReportAchievementProgress(achievementID, 0, callback);
 	}
 
 	public void GetProfilePicture(string id, int photoDimensions) {

@@ -68,7 +68,7 @@ public class NativePlatformApple : INativePlatform {
 			return null;
 		}
 
-		foreach (ILocalUser user in Social.localUser.friends) {
+		foreach (IUserProfile user in Social.localUser.friends) {
 			if(user.id == id){
 				// Game Center gives a single name, so it goes into firstName.
 				return new FriendUser{
@@ -82,9 +82,13 @@ public class NativePlatformApple : INativePlatform {
 		return null;
 	}
 	public List<FriendUser> GetFriends() {
+		// Null, as GetFriend reports, while friends have not been loaded.
+		if (Social.localUser.friends == null) {
+			return null;
+		}
 		List<FriendUser> friend = new List<FriendUser>();
 		
-		foreach (ILocalUser user in Social.localUser.friends) {
+		foreach (IUserProfile user in Social.localUser.friends) {
 			FriendUser tempFriend = new FriendUser();
 			tempFriend.firstName = user.userName;
 			tempFriend.id = user.id;

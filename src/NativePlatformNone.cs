@@ -67,7 +67,9 @@ public class NativePlatformNone : INativePlatform {
 
 	public void GetProfilePicture(string id, int photoDimensions = 120, Action<string, bool, UnityEngine.Texture2D> callback = null) {
 		Debug.LogWarning("NativePlatformNone:GetProfilePicture(): No native platform selected");
-		callback.Invoke(id, false, null);
+		if (callback != null) {
+			callback.Invoke(id, false, null);
+		}
 	}
 
 	public void Login(Action<bool> callback) {
@@ -82,7 +84,9 @@ public class NativePlatformNone : INativePlatform {
 
 	public void PostImage(string message, string filename, UnityEngine.Texture2D image, Action<bool> callback = null) {
 		Debug.LogWarning("NativePlatformNone:PostImage(): No native platform selected");
-		callback.Invoke(false);
+		if (callback != null) {
+			callback.Invoke(false);
+		}
 	}
 
 	public void ShowLeaderboards() {
@@ -95,7 +99,9 @@ public class NativePlatformNone : INativePlatform {
 
 	public void SubmitScore(string leaderboardID, long score, Action<bool> callback = null) {
 		Debug.LogWarning("NativePlatformNone:SubmitScore(): No native platform selected");
-		callback.Invoke(false);
+		if (callback != null) {
+			callback.Invoke(false);
+		}
 	}
 
 	public void ShowAchievements() {
@@ -104,7 +110,9 @@ public class NativePlatformNone : INativePlatform {
 
 	public void ReportAchievementProgress(string achievementID, float progress, Action<bool> callback = null) {
 		Debug.LogWarning("NativePlatformNone:ReportAchievementProgress(): No native platform selected");
-		callback.Invoke(false);
+		if (callback != null) {
+			callback.Invoke(false);
+		}
 	}
 
 	/// <summary>

@@ -85,6 +85,10 @@ public class DatabaseTests
 	public void UnlocksReportOwn5Own1000AndLevelsAtTheirThresholds()
 	{
 		Boot();
+		// With no truck unlocked yet, the last one bought is truck 1.
+		TruckInfo last;
+		Assert.True(Database.FindLastTruckPurchased(false, out last));
+		Assert.Equal(1, last.OID);
 		for (int truck = 1; truck <= 4; truck++)
 			Database.SetUnlockedTruck(truck);
 		Database.SetUnlockedTruck(4);
@@ -98,6 +102,10 @@ public class DatabaseTests
 		Assert.False(Reported("own1000"));
 		FullPower(26);
 		Assert.True(Reported("own1000"));
+		// A truck unlocked with the others (unlock everything) is the last one bought.
+		Database.SetUnlockedTruckSkipHorsePower(30);
+		Database.FindLastTruckPurchased(false, out last);
+		Assert.Equal(30, last.OID);
 
 		LevelInfo[] levels;
 		for (int level = 2; level < DatabaseAssets.AllLevels.Count; level++)
@@ -107,7 +115,7 @@ public class DatabaseTests
 		Assert.False(Reported("levels"));
 		Assert.True(Database.SetUnlockedLevel(DatabaseAssets.AllLevels.Count));
 		Assert.False(Database.SetUnlockedLevel(DatabaseAssets.AllLevels.Count));
-		// The achievement is sent when the unlocked levels are next read (the main menu reads them when it opens).
+		// The achievement is sent at the last unlock and when the unlocked levels are next read (the main menu reads them when it opens).
 		Database.FindUnlockedLevels(out levels);
 		Assert.Equal(DatabaseAssets.AllLevels.Count, levels.Length);
 		Assert.True(Reported("levels"));
@@ -182,6 +190,19 @@ public class DatabaseTests
 		Assert.Equal(new[] { 3, 0 }, progress.events.Take(2));
 		Assert.True(Database.FindUnfinishedChampionship(1, out results));
 		Assert.Equal(2, results.nextEvent);
+
+		// Entrants ranked against catalogue order, one on a truck the catalogue lacks: each truck gets its own difficulty.
+		ChampionshipResults season = new ChampionshipResults(2);
+		Database.StoreObject(season);
+		foreach (int truck in new[] { 1, 2, 3, 999 })
+			Database.StoreObject(new ChampionshipEntrant(season.OID, truck) { points = truck, difficulty = truck / 10f });
+		TruckInfo[] trucks;
+		Assert.True(Database.FindChampionshipEntrants(season.OID, out trucks));
+		Assert.Equal(3, trucks.Length);
+		Assert.All(trucks, t => Assert.Equal(t.OID / 10f, t.difficulty));
+		Assert.True(Database.FindChampionshipEntrants(season.OID, out trucks, trucks[0]));
+		Assert.Equal(2, trucks.Length);
+		Assert.All(trucks, t => Assert.Equal(t.OID / 10f, t.difficulty));
 	}
 
 	[Fact]

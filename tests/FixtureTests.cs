@@ -33,6 +33,9 @@ public class FixtureTests
 		Assert.Equal(12, fixture.RoundEntrants.Length);
 		Assert.Null(Fixture.CreateEntrants(DatabaseAssets.AllTrucks.Take(2).ToArray(), DatabaseAssets.AllTrucks[2]));
 		Assert.False(fixture.HasResults);
+		float[] split = LevelInfo.Current.minSplit;
+		float fallback = Mathf.Round(split[0] * 2) + Mathf.Round(split[1] * 2) + Mathf.Round(split[2] * 2);
+		Assert.Equal(fallback, fixture.FindBestResultScore(2));
 		int[] heats = new int[4];
 		while (fixture.Round != FixtureRoundType.Finished)
 		{
@@ -69,8 +72,7 @@ public class FixtureTests
 		// A truck that did not race: no worst result, an empty last one, a best made from the level's minimum splits.
 		Assert.Null(fixture.FindWorstResult(40));
 		Assert.Equal(0f, fixture.FindLastResult(40).Total);
-		float[] split = LevelInfo.Current.minSplit;
-		Assert.Equal(Mathf.Round(split[0] * 2) + Mathf.Round(split[1] * 2) + Mathf.Round(split[2] * 2), fixture.FindBestResultScore(40));
+		Assert.Equal(fallback, fixture.FindBestResultScore(40));
 		DragResult best;
 		Assert.True(Database.GetDragScore(1, out best));
 		Assert.Equal(10.2f, best.splitTotal, 3);

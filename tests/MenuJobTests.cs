@@ -369,6 +369,8 @@ public class MenuJobTests
 		string log = GameHarness.Log(() => GameHarness.Tap("confirm_yes"));
 		Assert.Equal(adverts + 1, Adverts.InterstitialCount);
 		Assert.Contains("Interstitial ad shown: ca-app-pub-0000000000000000/1111111111", log);
+		// The quit advert was loaded beforehand, with the others.
+		Assert.DoesNotContain("Interstitial ad loaded", log);
 		Assert.Equal("Leaving MTD", ConfirmTitle);
 		Assert.False(Host.QuitRequested);
 		GameHarness.Seconds(1.5f);

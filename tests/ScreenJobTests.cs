@@ -366,6 +366,9 @@ public class ScreenJobTests
 		string shown = GameHarness.Log(() => { GameHarness.Tap("leaderboard"); GameHarness.Tap("achievements"); });
 		Assert.Contains("PlayGames: leaderboards screen", shown);
 		Assert.Contains("PlayGames: achievements screen", shown);
+		// Unhiding reveals an achievement without completing it.
+		platform.UnhideAchievement("firstrepair");
+		Assert.Equal(0, GooglePlayGames.PlayGamesPlatform.Instance.Progress["firstrepair"]);
 
 		// Signed out, nothing is shown or reported.
 		var scores = GooglePlayGames.PlayGamesPlatform.Instance.Scores;
@@ -378,5 +381,15 @@ public class ScreenJobTests
 			platform.UnlockAchievement("own5");
 		}));
 		Assert.Equal(before, scores.Count);
+
+		// Game Center: friends loaded are user profiles; not yet loaded, the list is null.
+		NativePlatformApple apple = new NativePlatformApple();
+		PropertyInfo friends = typeof(UnityEngine.SocialPlatforms.LocalUser).GetProperty("friends");
+		friends.SetValue(Social.localUser, new[] { new UnityEngine.SocialPlatforms.UserProfile { userName = "Pal", id = "pal" } });
+		Assert.Equal("Pal", apple.GetFriend("pal").firstName);
+		Assert.Equal("pal", apple.GetFriends().Single().id);
+		friends.SetValue(Social.localUser, null);
+		Assert.Null(apple.GetFriends());
+		Social.Active = GooglePlayGames.PlayGamesPlatform.Instance;
 	}
 }

@@ -160,17 +160,22 @@ public class StoreTests
 			Assert.Equal(count + 1, Adverts.InterstitialCount);
 			Assert.True(Adverts.TimeSinceInterstitial < 0.1f);
 			Assert.False(Adverts.InterstitialReady);
+			// With no ad loaded nothing is shown, and that is reported.
+			Assert.False(Adverts.ShowInterstitial(AdvertPlatform.InterstitialType.Standard));
+			Assert.Equal(1, shown);
 
 			Adverts.PreloadInterstitial();
 			Assert.True(Adverts.InterstitialReady);
 			Adverts.HideInterstitial();
 			Assert.Equal(1, hidden);
 			Assert.False(Adverts.InterstitialReady);
+			Adverts.PreloadInterstitial();
+			Assert.True(Adverts.InterstitialReady);
 
 			Adverts.OnShowInterstitial -= onShow;
 			Adverts.Enabled = false;
 			Assert.False(Adverts.ShowInterstitial(AdvertPlatform.InterstitialType.Standard));
-			Assert.Equal(count + 1, Adverts.InterstitialCount);
+			Assert.Equal(count + 2, Adverts.InterstitialCount);
 		}
 		finally
 		{

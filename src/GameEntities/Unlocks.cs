@@ -4,7 +4,7 @@ namespace GameEntities
 {
 	/// <summary>
 	/// Ownership rows. iapIdent is the Store.PRODUCT_ID index of the purchase that gave the row, -1
-	/// for none. unlockTime is a UTC DateTime.ToBinary() value (or Time.time).
+	/// for none. unlockTime is a UTC DateTime.ToBinary() value.
 	/// </summary>
 	public class TruckUnlocked
 	{

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { Android = 11, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20 }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Application
