@@ -298,6 +298,9 @@ public class GameModeDrag : GameModeBase
 	{
 		CleanDrag();
 
+		// Seeding from the current millisecond picks one of only 1000 seeds. It is seeded once, so
+		// pairs simulated in the same millisecond still draw different values.
+		UnityEngine.Random.seed = DateTime.Now.Millisecond;
 		// Each pair for which GetPair returns false is simulated and recorded here; the loop stops
 		// at the first pair it returns true for, and that pair is raced live, with competitorOne
 		// as the player's truck.
@@ -308,8 +311,6 @@ public class GameModeDrag : GameModeBase
 			competitorOne = FindTruck (competitorOne.OID);
 			competitorTwo = FindTruck (competitorTwo.OID);
 			
-			// Seeding from the current millisecond picks one of only 1000 seeds.
-			UnityEngine.Random.seed = DateTime.Now.Millisecond;
 			float[] player = new float[3];
 			float[] competitor = new float[3];
 
@@ -560,6 +561,7 @@ public class GameModeDrag : GameModeBase
 				if(iphone.ThrottleUsed == 0)
 				{
 					addingBoost = true;
+					addedBoost = false;
 					Delayed.Add(RemoveBoost, 0.2f, "GameModeDrag");
 					playerTruck.drivetrain.AllowClutch = true;
 					iphone.AllowInput = true;

@@ -326,7 +326,8 @@ public class GameModeMachine : MonoBehaviour
 
         Store.Update();
 
-		fps.AddValue (1.0f / Time.deltaTime);
+		if (Time.deltaTime > 0)
+			fps.AddValue (1.0f / Time.deltaTime);
 
         if (Debug.isDebugBuild || Application.isEditor) //for builds
         {

@@ -33,6 +33,7 @@ public class GameModeMainMenu : GameModeBase
     GameEntities.ChampionshipResults results;
     GameEntities.ChampionshipInfo championShip;
     GameEntities.TruckInfo oldTruck;
+    Coroutine removeAdsLoop;
 
     public GameModeMainMenu(int OID)
     {
@@ -78,7 +79,7 @@ public class GameModeMainMenu : GameModeBase
 
     public void OnKeyDowns()
     {
-        if (PlayerActions.Cancel.WasPressed)
+        if (PlayerActions.Cancel.WasPressed && Menu.Front != null)
         {
             Debug.Log(Menu.Front.name + " : " + Menu.Front.GetType().FullName);
         }
@@ -239,9 +240,9 @@ public class GameModeMainMenu : GameModeBase
 
     public override void Open(GameModeMachine m)
     {
-        // This coroutine is started on every Open and loops forever, re-evaluating the remove-ads
-        // button once a second. This picks up purchases and store data that arrive late.
-        GameModeMachine.Instance.StartCoroutine(RemoveAdsCoroutine());
+        // This coroutine is started on every Open and loops until Close stops it, re-evaluating the
+        // remove-ads button once a second. This picks up purchases and store data that arrive late.
+        removeAdsLoop = GameModeMachine.Instance.StartCoroutine(RemoveAdsCoroutine());
         Generator.Cameras.ClearAll();
 
         if (Instance == null)
@@ -497,9 +498,11 @@ public class GameModeMainMenu : GameModeBase
                 MainMenu.Instance.championship.trophies[j].gameObject.SetActive(false);
             }
 
-            for (int j = 0; j < progress.events.Length; j++)
+            GameEntities.EventInfo[] events;
+            Database.Events(MainMenu.Instance.championship.selected.Value + 1, out events);
+            for (int j = 0; j < events.Length; j++)
             {
-                MainMenu.Instance.championship.trophies[i].gameObject.SetActive(true);
+                MainMenu.Instance.championship.trophies[j].gameObject.SetActive(true);
                 MainMenu.Instance.championship.trophies[j].Set(0);
             }
         }
@@ -746,7 +749,7 @@ public class GameModeMainMenu : GameModeBase
                 MainMenu.Instance.btnInfo.gameObject.SetActive(true);
                 MainMenu.Instance.btnExit.gameObject.SetActive(true);
                 MainMenu.Instance.googlePlay.gameObject.SetActive(true);
-                MainMenu.Instance.btnGrim.gameObject.SetActive(true);
+                MainMenu.Instance.btnGrim.gameObject.SetActive(!Database.GetIAPAvailable(70) && Store.AllowPayments);
 
                 UIChampionship.Instance.ChampionshipButtons[0].RemoveInputDelegate(UIChampionship.Instance.GetInput);
                 UIChampionship.Instance.ChampionshipButtons[1].RemoveInputDelegate(UIChampionship.Instance.GetInput);
@@ -1026,6 +1029,7 @@ public class GameModeMainMenu : GameModeBase
         // Close undoes the event subscriptions from Open and clears everything created under the
         // "GameModeMainMenu" and "display_level" types, plus cameras owned by the TARGET object.
         Store.OnProductListReceived -= ProductListReceived;
+        GameModeMachine.Instance.StopCoroutine(removeAdsLoop);
 
         UINews.Cancel();
         Generator.Cameras.ClearAllFromOwner(list);

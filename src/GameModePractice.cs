@@ -19,8 +19,8 @@ using SD.Tools.Algorithmia.Timers;
         private UITrick trick;
 
         /// <summary>
-        /// Static so it outlives a single instance; a restarted mode sees the previous value until
-        /// the pan or freestyle sets it again.
+        /// Static so it outlives a single instance; a new mode sees the previous value until the pan,
+        /// a restart's skip of the pan or freestyle sets it again.
         /// </summary>
         public static GameModePracticeState state;
         
@@ -142,8 +142,15 @@ using SD.Tools.Algorithmia.Timers;
             Generator.Cameras.CreateStatic("Pan 2", loadedLevel, null, loadedLevel.StartingCamerasStartPoint[1].position, loadedLevel.StartingCamerasStartPoint[1].rotation, 70, false);
 
             // Tagged "GameModePractice" so Close can cancel the pending pan with
-            // Delayed.RemoveAll.
-            Delayed.Skip(VersusCameraOne, 1, "GameModePractice");
+            // Delayed.RemoveAll. A restart skips the pan; the state left by the run before is
+            // reset so that BeginFreestyle runs.
+            if (skipCameraPan)
+            {
+                state = GameModePracticeState.StartingCameras;
+                Delayed.Skip(BeginFreestyle, 1, "GameModePractice");
+            }
+            else
+                Delayed.Skip(VersusCameraOne, 1, "GameModePractice");
 
             DamageTarget.PrepareAll();
         }
@@ -303,12 +310,13 @@ using SD.Tools.Algorithmia.Timers;
 
         /// <summary>
         /// Guarded by state so that a skipped pan and the pan's own completion callback cannot
-        /// start the freestyle twice.
+        /// start the freestyle twice. A pan not yet started is dropped, so it cannot start later.
         /// </summary>
         public void BeginFreestyle(EZAnimation animation)
         {
             if (state != GameModePracticeState.Freestyle)
             {
+                Delayed.RemoveAll(VersusCameraOne);
                 UIButtonDrive.Instance.SetScreenshot(Screenshot);
                 
                 state = GameModePracticeState.Freestyle;

@@ -90,6 +90,31 @@ public class RaceJobTests
 	}
 
 	[Fact]
+	public void DragBoostWindowClosesInTheHeatAfterABoost()
+	{
+		Boot();
+		FitBestParts();
+		GameModeDrag drag = new GameModeDrag(1, true);
+		GameHarness.Enter(drag);
+		GameHarness.Until(() => drag.State == GameModeDrag.GameModeDragState.Dragging, 10);
+		Input.SetAxis("Vertical", 1);
+		GameHarness.Frames(1);
+		Assert.Equal(2f, Truck.drivetrain.powerMultiplier);
+		GameHarness.Until(() => drag.State == GameModeDrag.GameModeDragState.DragFinished, 20);
+		Input.SetAxis("Vertical", 0);
+		TapUntil(drag, GameModeDrag.GameModeDragState.Lights);
+
+		// The next heat: a throttle held half a second after green gets no boost.
+		GameHarness.Until(() => drag.State == GameModeDrag.GameModeDragState.Dragging, 10);
+		GameHarness.Seconds(0.5f);
+		Assert.False(drag.addingBoost);
+		Input.SetAxis("Vertical", 1);
+		GameHarness.Frames(2);
+		Input.SetAxis("Vertical", 0);
+		Assert.Equal(1f, Truck.drivetrain.powerMultiplier);
+	}
+
+	[Fact]
 	public void DragWinOnTheLastLevelLeavesForTheGarageWithoutAnUnlockPrompt()
 	{
 		Boot();
@@ -215,6 +240,21 @@ public class RaceJobTests
 		GameHarness.Tap("ButtonPause");
 		GameHarness.Tap("end_run");
 		GameHarness.Until(() => GameHarness.Machine.Mode is GameModeGarage, 10);
+	}
+
+	[Fact]
+	public void PracticeTapBeforeTheFirstPanBeginsTheRunOnce()
+	{
+		Boot();
+		// The first practice run of a start: the state is still its default.
+		GameModePractice.state = GameModePractice.GameModePracticeState.StartingCameras;
+		GameHarness.Machine.Mode = new GameModePractice(1, false);
+		while (!(GameHarness.Machine.Mode is GameModePractice))
+			GameHarness.Frames(1);
+		GameHarness.Tap(null);
+		GameHarness.Seconds(10);
+		Assert.Equal(GameModePractice.GameModePracticeState.Freestyle, GameModePractice.state);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(UILightSimple)));
 	}
 
 	[Fact]
