@@ -95,5 +95,6 @@ public static class Quality
 	public static DecalsQuality Decals
 	{
 		get { return (DecalsQuality)PlayerPrefs.GetInt("QUALITY_DECALS", (int)DecalsQuality.Low); }
+		set { PlayerPrefs.SetInt("QUALITY_DECALS", (int)value); }
 	}
 }

@@ -91,11 +91,12 @@ public class UICashCustom : MonoBehaviour
 			if (!changed)
 			{
 				initialAmount = cashAnimated;	
+				lerp = 0f;
 				changed = true;
 			}
 
-			// lerp only grows and is never reset, so after the first animation later targets are
-			// reached almost at once because the factor is already at or above 1.
+			// lerp starts again from 0 for each new target, so every amount counts over about a
+			// second.
 			cashAnimated = (int)Mathf.Lerp(initialAmount, target, lerp);
 			this.lerp += Time.deltaTime;
 		}

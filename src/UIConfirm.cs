@@ -109,20 +109,22 @@ public class UIConfirm : Menu
 	}
 	
 	/// <summary>
-	/// Select and Cancel actions from a controller answer the dialog only while no pointer cursor
-	/// is in use.
+	/// Select and Cancel actions from a controller answer the dialog only while it is shown and no
+	/// pointer cursor is in use; with a multi callback they count as OK (2) and Cancel (0).
 	/// </summary>
 	public void LateUpdate()
 	{
-		if (!PlayerActions.Cursor)
+		if (this.visibility && !PlayerActions.Cursor)
 		{
 			if (PlayerActions.Select.WasPressed)
 			{
+				this.RaiseMultiEvent(2);
 				this.RaiseEvent(true);
 				this.Close();
 			}
 			else if (PlayerActions.Cancel.WasPressed)
 			{
+				this.RaiseMultiEvent(0);
 				this.RaiseEvent(false);
 				this.Close();
 			}

@@ -76,9 +76,9 @@
 
 	       if(changeVertAlign == EZScreenPlacement.VERTICAL_ALIGN.SCREEN_BOTTOM)
 	       {
-	           // A bottom alignment replaces any left anchor set just above and lifts the text by
-	           // 10 screen units.
-	           Instance.spa.anchor = SpriteText.Anchor_Pos.Lower_Left;
+	           // A bottom alignment anchors the text at its lower edge (its middle when centred,
+	           // else its left) and lifts it by 10 screen units.
+	           Instance.spa.anchor = changeAlign == EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_CENTER ? SpriteText.Anchor_Pos.Lower_Center : SpriteText.Anchor_Pos.Lower_Left;
 	           Instance.gameObject.GetComponent<EZScreenPlacement>().screenPos.y += 10f;
 	       }
 	         
@@ -109,7 +109,9 @@
 	   public static void CancelTimer()
 	   {
 	       // Both zero makes the end time 0, so the next Update treats the countdown as finished
-	       // and runs OnComplete.
+	       // and runs OnComplete. With no countdown there is nothing to cancel.
+	       if (Instance == null)
+	           return;
 	       Instance.startTime = 0f;
 	       Instance.timeCount = 0f;
 	   }

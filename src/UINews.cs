@@ -124,8 +124,11 @@ public class UINews : Menu
 	public override void OnDestroy()
 	{
 		base.OnDestroy();
-		// Clears the static reference so the next Create builds a new page.
+		// Clears the static reference so the next Create builds a new page, and lets go of the
+		// GameVars events that Awake subscribed to.
 		UINews.instance = null;
+		GameVars.Instance.onNewsLoaded -= new Action(this.LoadNewsFromGameVars);
+		GameVars.Instance.onNewsFailed -= new Action(this.LoadNewsFromGameVarsFailed);
 	}
 
 	private void InputDelegateBack(ref POINTER_INFO ptr)

@@ -79,9 +79,9 @@ public class UINumber : MonoBehaviour
 				// 500 units per second.
 				this.animateSpeed = (float)(Mathf.Abs(this.target - this.numberAnimated) * 5);
 			}
-			// Casting to int throws away the fraction, so a step smaller than 1 per frame makes no
-			// progress.
-			this.numberAnimated = (int)Mathf.MoveTowards((float)this.numberAnimated, (float)this.target, Time.deltaTime * this.animateSpeed);
+			// The step is rounded up to a whole unit, so a step smaller than 1 per frame still makes
+			// progress through the int cast.
+			this.numberAnimated = (int)Mathf.MoveTowards((float)this.numberAnimated, (float)this.target, Mathf.CeilToInt(Time.deltaTime * this.animateSpeed));
 			return;
 		}
 		// raised is never reset, so the finished callback fires only once in this component's

@@ -28,7 +28,8 @@ public class UIOptions : Menu
 	public static UIOptions Instance;
 
 	/// <summary>
-	/// Set only by CreateFromPause; it makes Back and Restore return to the pause menu.
+	/// Set only by CreateFromPause; outside the main menu it makes Back and Restore return to the
+	/// pause menu.
 	/// </summary>
 	private bool createFromPause;
 
@@ -176,7 +177,7 @@ public class UIOptions : Menu
 			SoundManager.Play("TAP");
 			this.Visibility = false;
 			Store.RestorePurchases();
-			if (this.createFromPause)
+			if (this.createFromPause && !(GameModeMachine.Instance.Mode is GameModeMainMenu))
 			{
 				UIPause.IsPaused = true;
 			}

@@ -113,6 +113,12 @@ public class UIPerformance : Menu
 		}
 		else
 		{
+			// Shows the settings in use again, not values changed and then cancelled.
+			instance.resolution = (int)Quality.Resolution;
+			instance.shadow = (int)Quality.Shadow;
+			instance.effects = (int)Quality.Effects;
+			instance.physics = (int)Quality.Physics;
+			instance.decals = (int)Quality.Decals;
 			instance.Refresh();
 		}
 	}
@@ -134,6 +140,7 @@ public class UIPerformance : Menu
 			Quality.Shadow = (Quality.ShadowQuality)shadow;
 			Quality.Effects = (Quality.EffectsQuality)effects;
 			Quality.Physics = (Quality.PhysicsQuality)physics;
+			Quality.Decals = (Quality.DecalsQuality)decals;
 
 			foreach(Menu m in FindObjectsOfType(typeof(Menu)))
 			{
@@ -169,6 +176,7 @@ public class UIPerformance : Menu
 		shadow = NearestInterval(shadowQuality.Value, shadowCount);
 		effects = NearestInterval(effectsQuality.Value, effectsCount);
 		physics = NearestInterval(physicsQuality.Value, physicsCount);
+		decals = NearestInterval(decalsQuality.Value, decalsCount);
 		
 		Refresh();
 	}

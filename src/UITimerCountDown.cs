@@ -110,6 +110,7 @@ public class UITimerCountDown : UITimer
 	
 	public override void StopTimer()
 	{
+		State = UITimerEventEnum.Stopped;
 		RaiseEvent(UITimerEventEnum.Stopped);
 	}
 	

@@ -256,6 +256,10 @@ public class RaceJobTests
 		GameHarness.Tap("mainmenu");
 		GameHarness.Until(() => GameHarness.Machine.Mode is GameModeMainMenu, 10);
 		Assert.False(GameModeMachine.IsPaused);
+		// The main menu's own options then restore without pausing.
+		GameHarness.Tap("options");
+		GameHarness.Tap("restore");
+		Assert.False(GameModeMachine.IsPaused || UIPause.Visible);
 	}
 
 	[Fact]

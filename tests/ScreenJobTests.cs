@@ -301,6 +301,7 @@ public class ScreenJobTests
 		GameHarness.Tap("performance");
 		UIPerformance performance = (UIPerformance)UnityEngine.Object.FindObjectOfType(typeof(UIPerformance));
 		Field<UISlider>(performance, "shadowQuality").Value = 0f;
+		Field<UISlider>(performance, "decalsQuality").Value = 0f;
 		GameHarness.Seconds(0.2f);
 		Assert.Equal("Off", Field<SpriteText>(performance, "shadowText").Text);
 		Assert.NotEqual(Quality.ShadowQuality.Off, Quality.Shadow);
@@ -309,6 +310,7 @@ public class ScreenJobTests
 		GameHarness.Tap("confirm_yes");
 		WaitFor<GameModeMainMenu>();
 		Assert.Equal(Quality.ShadowQuality.Off, Quality.Shadow);
+		Assert.Equal(Quality.DecalsQuality.Off, Quality.Decals);
 		Assert.Equal(0f, QualitySettings.shadowDistance);
 		Assert.NotSame(before, MainMenu.Instance);
 
@@ -326,7 +328,8 @@ public class ScreenJobTests
 		string address = Environment.GetEnvironmentVariable("GAME_VARS_URL");
 		try
 		{
-			Environment.SetEnvironmentVariable("GAME_VARS_URL", new Uri(Path.Combine(Repository(), "stubs", "GameServer", "gamevars.txt")).AbsoluteUri);
+			string served = new Uri(Path.Combine(Repository(), "stubs", "GameServer", "gamevars.txt")).AbsoluteUri;
+			Environment.SetEnvironmentVariable("GAME_VARS_URL", served);
 			Boot();
 			GameHarness.Tap("news");
 			UINews news = UINews.Instance;
@@ -350,6 +353,14 @@ public class ScreenJobTests
 			GameHarness.Frames(5);
 			Assert.Equal("Sorry, news is unavailable at the moment.", Field<SpriteText>(news, "content").Text);
 			Assert.Equal(string.Empty, Field<SpriteText>(news, "linkname").Text);
+
+			// A page destroyed (as on a scene change) is left alone by later news.
+			UnityEngine.Object.Destroy(news.gameObject);
+			GameHarness.Frames(1);
+			Environment.SetEnvironmentVariable("GAME_VARS_URL", served);
+			GameVars.Retrieve();
+			GameHarness.Frames(5);
+			Assert.Equal("Sorry, news is unavailable at the moment.", Field<SpriteText>(news, "content").Text);
 		}
 		finally
 		{

@@ -47,13 +47,18 @@ public class WidgetTests
 		GameHarness.Tap("confirm_ok");
 		Assert.Equal(1, closed);
 
-		// A multi answer replaces the others and takes the picture away: 2 for OK.
+		// A multi answer replaces the others and takes the picture away: 2 for OK, as for a controller's
+		// Select; once hidden, the dialog answers no further press.
 		var multi = new List<int>();
 		Generator.UI.Confirm(answers.Add, "Pick", "", "Yes", "No");
 		dialog.SetMultiEventDelegate(multi.Add);
 		Assert.Equal(width, dialog.background.localScale.x);
 		GameHarness.Tap("confirm_yes");
-		Assert.Equal(new[] { 2 }, multi);
+		Generator.UI.Confirm(answers.Add, "Pick", "", "Yes", "No");
+		dialog.SetMultiEventDelegate(multi.Add);
+		GameHarness.Key(KeyCode.JoystickButton0);
+		GameHarness.Key(KeyCode.JoystickButton0);
+		Assert.Equal(new[] { 2, 2 }, multi);
 		Assert.Equal(3, answers.Count);
 
 		// The info box shows its text, runs the action a frame later and goes away.
@@ -69,6 +74,8 @@ public class WidgetTests
 	{
 		GameHarness.Boot();
 		int done = 0;
+		// Before any countdown, a cancel has nothing to do.
+		UICountDown.CancelTimer();
 		UICountDown.Create(2f, () => done++, EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_LEFT, EZScreenPlacement.VERTICAL_ALIGN.SCREEN_BOTTOM);
 		UICountDown countDown = UICountDown.Instance;
 		EZScreenPlacement place = countDown.GetComponent<EZScreenPlacement>();
@@ -144,6 +151,10 @@ public class WidgetTests
 		Assert.InRange(int.Parse(numberText.Text), 101, 349);
 		GameHarness.Seconds(0.5f);
 		Assert.True(numberText.Text == "100" && numberDone == 1);
+		// A few units up, each frame's step is below 1 and still counts.
+		number.Number = 105;
+		GameHarness.Seconds(0.5f);
+		Assert.Equal("105", numberText.Text);
 
 		UICashCustom cash = new GameObject("winnings", typeof(SpriteText), typeof(UICashCustom)).GetComponent<UICashCustom>();
 		SpriteText cashText = cash.GetComponent<SpriteText>();

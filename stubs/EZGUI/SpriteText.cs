@@ -8,7 +8,7 @@ public class SpriteText : MonoBehaviour
 {
 	public enum Anchor_Pos
 	{
-		Upper_Left, Upper_Center, Upper_Right, Middle_Left, Middle_Center, Middle_Right, Lower_Left
+		Upper_Left, Upper_Center, Upper_Right, Middle_Left, Middle_Center, Middle_Right, Lower_Left, Lower_Center
 	}
 
 	public string text = "";
