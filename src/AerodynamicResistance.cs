@@ -40,6 +40,6 @@ public class AerodynamicResistance : MonoBehaviour
         else
             dragForce = (0.5f * Cx) * (Area) * (rho) * (body.velocity.sqrMagnitude);
         if(!carController.inputController.IsBase)
-            body.AddForce(-dragForce * mytransform.forward);
+            body.AddForce(-dragForce * Mathf.Sign(Vector3.Dot(body.velocity, mytransform.forward)) * mytransform.forward);
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 
 
@@ -15,10 +16,11 @@ public class CompetitionModelViewer : MonoBehaviour {
 	void Start () {
 	}
 	
-	public void GetFileName (string fileName)
+	public IEnumerator GetFileName (string fileName)
 	{
 		if(fileName.Length>0){
 			WWW res = new WWW("file://"+fileName);	
+			yield return res;
 			chassisMaterial.mainTexture = res.texture;
 		}
 	}

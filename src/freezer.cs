@@ -163,8 +163,10 @@ public static class Freezer
 		if(frozen == false)
 		{
 			// A fresh list each freeze, so behaviours recorded by an earlier freeze are not
-			// restored twice.
+			// restored twice; with a kind of freezing switched off, UnFreeze finds none of that kind.
 			freezerBehaviours = new System.Collections.Generic.List<FreezerMonoBehaviour>();
+			rigidbodies = new Rigidbody[0];
+			particleEmitters = new ParticleEmitter[0];
 			
 			frozen = true;
 			if(freezeRigidbodies)
@@ -250,8 +252,8 @@ public static class Freezer
 	static void UnFreeze()
 	{
 		
-		// UnFreeze has no guard on the frozen flag and reads the arrays filled by Freeze, so it
-		// relies on Freeze having run with rigidbodies and particles enabled.
+		// Only a frozen scene is restored, from the arrays filled by the last Freeze.
+		if(frozen == false) return;
 		frozen = false;
 		
 		// Restore the frozen rigidbodies to their old velocities
@@ -274,11 +276,14 @@ public static class Freezer
 		{
 			if(!ignoreObjects.Contains(particleEmitters[j].gameObject))
 			{
-				for(int i=0;i<particleEmitters[j].particles.Length;i++)
+				// particles returns a copy, so the restored copy is assigned back.
+				Particle[] particles = particleEmitters[j].particles;
+				for(int i=0;i<particles.Length;i++)
 				{
-					particleEmitters[j].particles[i].angularVelocity = freezerParticleEmitters[j].particleAngularVelocity[i];
-					particleEmitters[j].particles[i].velocity = freezerParticleEmitters[j].particleVelocity[i];
+					particles[i].angularVelocity = freezerParticleEmitters[j].particleAngularVelocity[i];
+					particles[i].velocity = freezerParticleEmitters[j].particleVelocity[i];
 				}
+				particleEmitters[j].particles = particles;
 				particleEmitters[j].emit = freezerParticleEmitters[j].emit;
 				// Emitters get back the enabled value recorded by Freeze.
 				particleEmitters[j].enabled = freezerParticleEmitters[j].enabled;

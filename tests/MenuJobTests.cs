@@ -75,6 +75,7 @@ public class MenuJobTests
 		BuyShownTruck();
 		GameModeMainMenu menu = (GameModeMainMenu)GameHarness.Machine.Mode;
 		Database.Profile.AddCash(-1);
+		GameObject logo = Generator.Objects.CreateImmediate("logo", "GameModeMainMenu", "UI_ALL/ui_logo_norrinix", null, Vector3.zero, Quaternion.identity);
 		GameModeGarage garage = new GameModeGarage();
 
 		GameHarness.Machine.Mode = garage;
@@ -89,6 +90,8 @@ public class MenuJobTests
 		GameHarness.Frames(1);
 		Assert.Null(GameHarness.Machine.Mode);
 		Assert.Null(MainMenu.Instance);
+		// The menu's objects go with it, though it clears another type of object first.
+		Assert.True(logo == null);
 		Assert.Equal(150000 - 25000 - 1, Database.SIAQODB.Query<Profile>().First().cash);
 
 		GameHarness.Frames(1);

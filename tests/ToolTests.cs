@@ -56,9 +56,19 @@ public class ToolTests
 			Assert.False(sparks.enabled);
 			Assert.False(fireworks.isPlaying);
 			Assert.False(off.enabled);
+
+			// A second unfreeze, or one after a freeze that left the bodies alone, keeps their
+			// velocities.
+			moving.velocity = new Vector3(0, 0, 1);
+			Freezer.Frozen = false;
+			Freezer.FreezeRigidbodies = false;
+			Freezer.Frozen = true;
+			Freezer.Frozen = false;
+			Assert.Equal(new Vector3(0, 0, 1), moving.velocity);
 		}
 		finally
 		{
+			Freezer.FreezeRigidbodies = true;
 			Freezer.RemoveIgnore(ignored.gameObject);
 			Freezer.RemoveBehaviour(typeof(ModelSpin));
 		}
@@ -258,13 +268,14 @@ public class ToolTests
 		Assert.Equal(2, Shader.globalMaximumLOD);
 		Shader.globalMaximumLOD = int.MaxValue;
 
-		// The web page hands the chosen skin's file to the viewer.
+		// The web page hands the chosen skin's file to the viewer, whose message runs as a coroutine.
 		CompetitionModelViewer viewer = Make<CompetitionModelViewer>("viewer");
 		viewer.chassisMaterial = new Material((Shader)null);
 		string skin = Path.Combine(GameHarness.NewDataFolder(), "skin.png");
 		File.WriteAllBytes(skin, new Texture2D(16, 4).EncodeToPNG());
-		viewer.GetFileName(skin);
-		viewer.GetFileName("");
+		viewer.StartCoroutine(viewer.GetFileName(skin));
+		viewer.StartCoroutine(viewer.GetFileName(""));
+		GameHarness.Frames(1);
 		Assert.Equal(16, viewer.chassisMaterial.mainTexture.width);
 	}
 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Linq;
 using SD.Tools.Algorithmia.Timers;
 using SD.Tools.Algorithmia.GeneralDataStructures;
 
@@ -14,13 +15,13 @@ using SD.Tools.Algorithmia.GeneralDataStructures;
             static int objectNameCount = 0;
 
             /// <summary>
-            /// Finds the lowest free "objectN" key at or after the last counter value. The counter
-            /// never goes down.
+            /// Finds the lowest "objectN" name no registered object has, at or after the last counter
+            /// value. The counter never goes down.
             /// </summary>
             public static string GetUniqueName()
             {
 
-                while (objectContainers.ContainsKey("object" + objectNameCount))
+                while (objectContainers.Values.Any(ctrs => ctrs.Any(ctr => ctr.name == "object" + objectNameCount)))
                     objectNameCount++;
 
                 return "object" + objectNameCount;
@@ -33,8 +34,7 @@ using SD.Tools.Algorithmia.GeneralDataStructures;
             }
 
             /// <summary>
-            /// Destroys every object of this type. The following Clear then empties the whole
-            /// registry, which drops entries of other types without destroying them.
+            /// Destroys every object of this type; the other types stay registered.
             /// </summary>
             public static void ClearAllFromType(string type)
             {
@@ -46,7 +46,6 @@ using SD.Tools.Algorithmia.GeneralDataStructures;
 
                 }
                 objectContainers.Remove(type);
-                objectContainers.Clear();
             }
 
             static void Add(string type, ObjectContainer o)
