@@ -94,15 +94,15 @@ public static class Adverts
 
     static public bool ShowInterstitial(AdvertPlatform.InterstitialType type)
     {
-        bool x = false;
+        bool shown = false;
 
         if (Adverts.Enabled && platform != null)
         {
             // Counted before the platform is asked, so attempts that return false are counted too.
             interstitialCount++;
-            x = platform.ShowInterstitial(type);
+            shown = platform.ShowInterstitial(type);
 
-            if (x)
+            if (shown)
             {
                 lastInterstitialTime = Time.realtimeSinceStartup;
 
@@ -114,7 +114,7 @@ public static class Adverts
             }
         }
 
-        return x;
+        return shown;
     }
 
     static public void PreloadInterstitial()
