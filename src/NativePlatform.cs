@@ -66,10 +66,10 @@ public class NativePlatform {
 		if (!platform.Availability.Login || IsAuthenticated) {
 			return;
 		}
-		Action<bool> temp = delegate(bool obj) {
-			Debug.Log(string.Format("Login {0}", obj));
+		Action<bool> logResult = delegate(bool success) {
+			Debug.Log(string.Format("Login {0}", success));
 		};
-		platform.Login(temp);
+		platform.Login(logResult);
 
 	}
 	public void Login(Action<bool> callback) {
@@ -132,11 +132,11 @@ public class NativePlatform {
 		if (!platform.Availability.Achievements || !platform.IsAuthenticated) {
 			return;
 		}
-		Action<bool> temp = delegate(bool result) {
+		Action<bool> logResult = delegate(bool result) {
 			Debug.Log(string.Format("ReportAchievementProgress achievementID={0}, progress={1}, result={2}", achievementID, progress, result));
 		};
 
-		ReportAchievementProgress(achievementID, progress, temp);
+		ReportAchievementProgress(achievementID, progress, logResult);
 	}
 
 	public void ReportAchievementProgress(string achievementID, float progress, Action<bool> callback) {
@@ -151,10 +151,10 @@ public class NativePlatform {
 		if (!platform.Availability.Achievements || !platform.IsAuthenticated) {
 			return;
 		}
-		Action<bool> temp = delegate(bool result) {
+		Action<bool> logResult = delegate(bool result) {
 			Debug.Log(string.Format("UnlockAchievement achievementID={0}, result={1}", achievementID, result));
 		};
-		UnlockAchievement(achievementID, temp);
+		UnlockAchievement(achievementID, logResult);
 	}
 
 	public void UnlockAchievement(string achievementID, Action<bool> callback) {
@@ -170,10 +170,10 @@ public class NativePlatform {
 		if (!platform.Availability.Achievements || !platform.IsAuthenticated) {
 			return;
 		}
-		Action<bool> temp = delegate(bool result) {
+		Action<bool> logResult = delegate(bool result) {
 			Debug.Log(string.Format("UnlockAchievement achievementID={0}, result={1}", achievementID, result));
 		};
-		UnhideAchievement(achievementID, temp);
+		UnhideAchievement(achievementID, logResult);
 	}
 
 	public void UnhideAchievement(string achievementID, Action<bool> callback) {
@@ -189,11 +189,11 @@ public class NativePlatform {
 		if (!platform.Availability.ProfilePicture || !platform.IsAuthenticated) {
 			return;
 		}
-		Action<string, bool, Texture2D> temp = delegate(string s, bool b, Texture2D Texture2D) {
+		Action<string, bool, Texture2D> logResult = delegate(string s, bool b, Texture2D picture) {
 			Debug.Log(string.Format("GetProfilePicture id={0}, photoDimensions={1}, s={2}, b={3}", id, photoDimensions, s, b));
 		};
 
-		GetProfilePicture(id, photoDimensions, temp);
+		GetProfilePicture(id, photoDimensions, logResult);
 	}
 
 	public void GetProfilePicture(string id, int photoDimensions, Action<string, bool, Texture2D> callback) {
@@ -228,11 +228,11 @@ public class NativePlatform {
 			return;
 		}
 
-		Action<bool> temp = delegate(bool result) {
+		Action<bool> logResult = delegate(bool result) {
 			Debug.Log(string.Format("GetProfilePicture message={0}, filename={1}, result={2}", message, filename, result));
 		};
 
-		PostImage(message, filename, image, temp);
+		PostImage(message, filename, image, logResult);
 	}
 
 	public void PostImage(string message, string filename, Texture2D image, Action<bool> callback) {
