@@ -86,17 +86,17 @@ public class NativePlatformApple : INativePlatform {
 		if (Social.localUser.friends == null) {
 			return null;
 		}
-		List<FriendUser> friend = new List<FriendUser>();
+		List<FriendUser> friends = new List<FriendUser>();
 		
 		foreach (IUserProfile user in Social.localUser.friends) {
-			FriendUser tempFriend = new FriendUser();
-			tempFriend.firstName = user.userName;
-			tempFriend.id = user.id;
-			tempFriend.profilePicture = user.image;
-			friend.Add(tempFriend);
+			FriendUser friend = new FriendUser();
+			friend.firstName = user.userName;
+			friend.id = user.id;
+			friend.profilePicture = user.image;
+			friends.Add(friend);
 		}
 
-		return friend;
+		return friends;
 	}
 
 	/// <summary>

@@ -74,11 +74,11 @@ public class NativePlatformGPG : INativePlatform {
 		// callback has run.
 		PlayGamesPlatform.Instance.LoadFriends(PlayGamesPlatform.Instance.localUser, delegate(bool ok) {
 			foreach (IUserProfile user in PlayGamesPlatform.Instance.localUser.friends) {
-				FriendUser tempFriend = new FriendUser();
-				tempFriend.profilePicture = user.image;
-				tempFriend.firstName = user.userName;
-				tempFriend.id = user.id;
-				friends.Add(tempFriend);
+				FriendUser friend = new FriendUser();
+				friend.profilePicture = user.image;
+				friend.firstName = user.userName;
+				friend.id = user.id;
+				friends.Add(friend);
 			}				
 		});	
 
