@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
-using UnityIO = System.IO;
 
 /// <summary>
 /// Holds the single open Siaqodb store and the queries over it, together with lookups on the
@@ -115,19 +114,19 @@ public static class Database
 		
 		yield return null;
 				
-		if(!UnityIO.Directory.Exists(UnityIO.Path.Combine(DbPath, "Database"))) {
-			UnityIO.Directory.CreateDirectory(UnityIO.Path.Combine(DbPath, "Database"));
+		if(!Directory.Exists(Path.Combine(DbPath, "Database"))) {
+			Directory.CreateDirectory(Path.Combine(DbPath, "Database"));
 			Debug.Log("Database Folder");
 		}
 		
-		if(!UnityIO.Directory.Exists(UnityIO.Path.Combine(DbPath, "Database", "External"))) {
-			UnityIO.Directory.CreateDirectory(UnityIO.Path.Combine(DbPath, "Database", "External"));
+		if(!Directory.Exists(Path.Combine(DbPath, "Database", "External"))) {
+			Directory.CreateDirectory(Path.Combine(DbPath, "Database", "External"));
 			Debug.Log("Database External Folder");
 		}
 		
 		// The store lives in Database/External under persistentDataPath. Both folder levels are
 		// created above before this constructor opens it.
-		siaqodb = new Siaqodb(UnityIO.Path.Combine(DbPath, "Database", "External"));
+		siaqodb = new Siaqodb(Path.Combine(DbPath, "Database", "External"));
 		
 		// Profile seeding and the repair run before this Flush, so their writes go out together.
 		ExternalCheck();
