@@ -660,13 +660,13 @@ public static class Database
 	/// </summary>
 	public static bool Trucks(out TruckInfo[] trucks)
 	{
-		List<TruckInfo> defaultTrucks = DatabaseAssets.AllTrucks.Cast<TruckInfo>().Where(t => t.isInApp == false).ToList();
+		List<TruckInfo> defaultTrucks = DatabaseAssets.AllTrucks.Where(t => t.isInApp == false).ToList();
 				
 		List<TruckInfo> trucksTmp = new List<TruckInfo>();
 				
 		trucksTmp.AddRange(defaultTrucks.OrderBy(t => t.cost));
 		
-		defaultTrucks = DatabaseAssets.AllTrucks.Cast<TruckInfo>().Where(t => t.isInApp == true).ToList();
+		defaultTrucks = DatabaseAssets.AllTrucks.Where(t => t.isInApp == true).ToList();
 		trucksTmp.AddRange(defaultTrucks.OrderBy(t => t.cost));
 		
 		trucks = FilterPlatformTrucks(trucksTmp.ToList());
@@ -808,26 +808,26 @@ public static class Database
 	
 	public static bool Truck(string displayName, out TruckInfo truck)
 	{
-		truck = DatabaseAssets.AllTrucks.Cast<TruckInfo>().Where(t => t.displayName == displayName).FirstOrDefault();
+		truck = DatabaseAssets.AllTrucks.Where(t => t.displayName == displayName).FirstOrDefault();
 		return truck != null;
 	}
 	
 	public static bool Events(int championship_oid, out EventInfo[] results)
 	{
-		results = DatabaseAssets.AllEvents.Cast<EventInfo>().Where(e => e.championship == championship_oid).OrderBy(e => e.OID).ToArray();
+		results = DatabaseAssets.AllEvents.Where(e => e.championship == championship_oid).OrderBy(e => e.OID).ToArray();
 		return results != null;
 	}
 	
 	public static bool Events(int championship_oid, int event_index, out EventInfo result)
 	{
 		// event_index must lie within the championship's event count, or the array index throws.
-		result = DatabaseAssets.AllEvents.Cast<EventInfo>().Where(e => e.championship == championship_oid).OrderBy(e => e.OID).ToArray()[event_index];
+		result = DatabaseAssets.AllEvents.Where(e => e.championship == championship_oid).OrderBy(e => e.OID).ToArray()[event_index];
 		return result != null;
 	}
 	
 	public static bool Truck(int oid, out TruckInfo truck)
 	{
-		truck = DatabaseAssets.AllTrucks.Cast<TruckInfo>().Where(t => t.OID == oid).FirstOrDefault();
+		truck = DatabaseAssets.AllTrucks.Where(t => t.OID == oid).FirstOrDefault();
 		return truck != null;
 	}
 	
@@ -884,7 +884,7 @@ public static class Database
 	
 	public static bool Upgrades(out UpgradeInfo[] upgrades)
 	{
-		upgrades = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Select(u => u).ToArray();
+		upgrades = DatabaseAssets.AllUpgrades.Select(u => u).ToArray();
 		return upgrades != null;
 	}
 	
@@ -926,14 +926,14 @@ public static class Database
 	
 	public static bool Upgrades(int index, out UpgradeInfo[] upgrades)
 	{
-		upgrades = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.index == index).OrderBy(u => u.type).ToArray();
+		upgrades = DatabaseAssets.AllUpgrades.Where(u => u.index == index).OrderBy(u => u.type).ToArray();
 		return upgrades != null;
 	}
 	
 	public static bool Upgrades(UpgradeType type, out UpgradeInfo[] upgrades)
 	{
 		int type_int = (int)type;
-		upgrades = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.type == type_int).ToArray();
+		upgrades = DatabaseAssets.AllUpgrades.Where(u => u.type == type_int).ToArray();
 		return upgrades != null;
 	}
 	
@@ -982,7 +982,7 @@ public static class Database
     public static bool FindInAppHorsePower(out int horsepower)
     {
         horsepower = 0;
-        UpgradeInfo[] upgrades = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().OrderByDescending(u => u.index).Take(5).ToArray();
+        UpgradeInfo[] upgrades = DatabaseAssets.AllUpgrades.OrderByDescending(u => u.index).Take(5).ToArray();
 
         foreach (UpgradeInfo uInfo in upgrades)
         {
@@ -998,7 +998,7 @@ public static class Database
     public static bool FindPartHorsePower(int index, out int horsepower)
     {
         horsepower = 0;
-        UpgradeInfo[] uAttached = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.index == index).Take(5).ToArray();
+        UpgradeInfo[] uAttached = DatabaseAssets.AllUpgrades.Where(u => u.index == index).Take(5).ToArray();
 
         foreach(UpgradeInfo uInfo in uAttached)
         {
@@ -1011,7 +1011,7 @@ public static class Database
     public static bool FindTruckHorsePower(TruckInfo truck, int index, out int horsepower)
     {
         horsepower = truck.horsepower;
-        UpgradeInfo[] uInfo = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.index == index).Take(5).ToArray();
+        UpgradeInfo[] uInfo = DatabaseAssets.AllUpgrades.Where(u => u.index == index).Take(5).ToArray();
 
         foreach (UpgradeInfo u in uInfo)
         {
@@ -1023,20 +1023,20 @@ public static class Database
 	
 	public static bool Upgrade(int upgrade_oid, out UpgradeInfo upgrade)
 	{
-		upgrade = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.OID == upgrade_oid).FirstOrDefault();
+		upgrade = DatabaseAssets.AllUpgrades.Where(u => u.OID == upgrade_oid).FirstOrDefault();
 		return upgrade != null;
 	}
 	
 	public static bool Upgrade(UpgradeType type, int index, out UpgradeInfo upgrade)
 	{
 		int type_int = (int)type;
-		upgrade = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.type == type_int && u.index == index).FirstOrDefault();
+		upgrade = DatabaseAssets.AllUpgrades.Where(u => u.type == type_int && u.index == index).FirstOrDefault();
 		return upgrade != null;
 	}
 	
 	public static bool Upgrade(int type, int index, out UpgradeInfo upgrade)
 	{
-		upgrade = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.type == type && u.index == index).FirstOrDefault();
+		upgrade = DatabaseAssets.AllUpgrades.Where(u => u.type == type && u.index == index).FirstOrDefault();
 		return upgrade != null;
 	}
 
@@ -1063,7 +1063,7 @@ public static class Database
 	{
 		int truck_oid = truck.OID;
 		
-		UpgradeInfo[] unlocked = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.unlocked == true).ToArray();
+		UpgradeInfo[] unlocked = DatabaseAssets.AllUpgrades.Where(u => u.unlocked == true).ToArray();
         UpgradeUnlocked[] access = SIAQODB.Query<UpgradeUnlocked>().Where(u => u.truck == truck_oid).ToArray();
         if (access != null)
 		{
@@ -1587,7 +1587,7 @@ public static class Database
 	
 	public static bool Championship(int championship_oid, out ChampionshipInfo result)
 	{
-		result = DatabaseAssets.AllChampionships.Cast<ChampionshipInfo>().Where(r => r.OID == championship_oid).FirstOrDefault();
+		result = DatabaseAssets.AllChampionships.Where(r => r.OID == championship_oid).FirstOrDefault();
 		return result != null;
 	}
 	
@@ -1845,7 +1845,7 @@ public static class Database
 	
 	public static bool Level(int oid, out LevelInfo level)
 	{
-		level = DatabaseAssets.AllLevels.Cast<LevelInfo>().Where(li => li.OID == oid).FirstOrDefault();		
+		level = DatabaseAssets.AllLevels.Where(li => li.OID == oid).FirstOrDefault();		
 		return level != null;
 	}
 	
@@ -1854,7 +1854,7 @@ public static class Database
         // The catalogue is copied on the first call and reused afterwards.
         if (savedLevels == null)
         {
-            savedLevels = DatabaseAssets.AllLevels.Cast<LevelInfo>().Select(li => li).ToArray();
+            savedLevels = DatabaseAssets.AllLevels.Select(li => li).ToArray();
         }
 
         levels = savedLevels;
