@@ -604,12 +604,12 @@ public static class Database
 	
 	public static bool TrucksMobile(out TruckInfo[] trucks)
 	{
-		TruckInfo[] tmp;
-		Trucks(out tmp);
+		TruckInfo[] allTrucks;
+		Trucks(out allTrucks);
 		
 		// Adding 100000000 to in-app costs sorts every in-app truck after all others, as long as
 		// normal costs stay below that. An in-app truck costing 50000 sorts as 100050000.
-		tmp = tmp.OrderBy(o => o.cost + (o.isInApp ? 100000000 : 0)).ToArray();
+		allTrucks = allTrucks.OrderBy(o => o.cost + (o.isInApp ? 100000000 : 0)).ToArray();
 		
 		TruckInfo[] unlockedTrucks = new TruckInfo[0];
 		FindUnlockedTrucks(out unlockedTrucks);
@@ -619,7 +619,7 @@ public static class Database
 		// added twice. An unlocked in-app truck stays listed even when the store returns no price.
 		result.AddRange(unlockedTrucks);
 
-		foreach(TruckInfo truck in tmp)
+		foreach(TruckInfo truck in allTrucks)
 		{
 			if(truck.isInApp)
 			{
@@ -704,10 +704,10 @@ public static class Database
 	public static bool Trucks(int[] truck_oid, out TruckInfo[] trucks)
 	{
 		List<TruckInfo> result = new List<TruckInfo>();
-		TruckInfo[] tmp;
-		Trucks(out tmp);
+		TruckInfo[] allTrucks;
+		Trucks(out allTrucks);
 		
-		foreach(TruckInfo truck in tmp)
+		foreach(TruckInfo truck in allTrucks)
 		{
 			foreach(int oid in truck_oid)
 			{
@@ -731,10 +731,10 @@ public static class Database
 			truck_oid[i] = entrants[i].truck;
 		
 		List<TruckInfo> result = new List<TruckInfo>();
-		TruckInfo[] tmp;
-		Trucks(out tmp);
+		TruckInfo[] allTrucks;
+		Trucks(out allTrucks);
 		
-		foreach(TruckInfo truck in tmp)
+		foreach(TruckInfo truck in allTrucks)
 		{
 			foreach(int oid in truck_oid)
 			{
@@ -756,10 +756,10 @@ public static class Database
 	public static bool Levels(int[] level_oid, out LevelInfo[] levels)
 	{
 		List<LevelInfo> result = new List<LevelInfo>();
-		LevelInfo[] tmp;
-		Levels(out tmp);
+		LevelInfo[] allLevels;
+		Levels(out allLevels);
 		
-		foreach(LevelInfo level in tmp)
+		foreach(LevelInfo level in allLevels)
 		{
 			if(level_oid.Contains(level.OID)) {
 				result.Add(level);
@@ -773,12 +773,12 @@ public static class Database
 	
 	public static bool Trucks(int numberOfTrucks, bool addPlayer, TruckInfo playerTruck, out TruckInfo[] trucks)
 	{
-		TruckInfo[] tmp;
-		Trucks(out tmp);
-		List<TruckInfo> truckList = tmp.ToList();
+		TruckInfo[] allTrucks;
+		Trucks(out allTrucks);
+		List<TruckInfo> truckList = allTrucks.ToList();
 		
 		List<TruckInfo> result = new List<TruckInfo>();
-		List<int> diffInts = new List<int>();
+		List<int> pickedOids = new List<int>();
 		int[] dontPick = new int[] { 43, 44, 45, 46, 49, 50, 54 };
 		
 		// numberOfTrucks must not exceed the number of drawable trucks, which excludes the
@@ -788,12 +788,12 @@ public static class Database
 			int pick = 0;
 			do
 			{
-				pick = UnityEngine.Random.Range(0, tmp.Count());
+				pick = UnityEngine.Random.Range(0, allTrucks.Count());
 			}
-			while(diffInts.Contains(truckList[pick].OID) || truckList[pick].OID == playerTruck.OID || dontPick.Contains(truckList[pick].OID));
+			while(pickedOids.Contains(truckList[pick].OID) || truckList[pick].OID == playerTruck.OID || dontPick.Contains(truckList[pick].OID));
 			
 			result.Add(truckList[pick]);
-			diffInts.Add(truckList[pick].OID);
+			pickedOids.Add(truckList[pick].OID);
 		}
 		
 		if(addPlayer) {
@@ -891,10 +891,10 @@ public static class Database
 	public static bool Upgrades(int[] upgrade_oid, out UpgradeInfo[] upgrades)
 	{
 		List<UpgradeInfo> result = new List<UpgradeInfo>();
-		UpgradeInfo[] tmp;
-		Upgrades(out tmp);
+		UpgradeInfo[] allUpgrades;
+		Upgrades(out allUpgrades);
 		
-		foreach(UpgradeInfo upgrade in tmp)
+		foreach(UpgradeInfo upgrade in allUpgrades)
 		{
 			if(upgrade_oid.Contains(upgrade.OID)) {
 				result.Add(upgrade);
@@ -909,10 +909,10 @@ public static class Database
 	public static bool Upgrades(int[] upgrade_oid, UpgradeType type, out UpgradeInfo[] upgrades)
 	{
 		List<UpgradeInfo> result = new List<UpgradeInfo>();
-		UpgradeInfo[] tmp;
-		Upgrades(out tmp);
+		UpgradeInfo[] allUpgrades;
+		Upgrades(out allUpgrades);
 		
-		foreach(UpgradeInfo upgrade in tmp)
+		foreach(UpgradeInfo upgrade in allUpgrades)
 		{
 			if(upgrade_oid.Contains(upgrade.OID) && upgrade.type == (int)type) {
 				result.Add(upgrade);
@@ -998,14 +998,14 @@ public static class Database
     public static bool FindPartHorsePower(int index, out int horsepower)
     {
         horsepower = 0;
-        UpgradeInfo[] uAttached = DatabaseAssets.AllUpgrades.Where(u => u.index == index).Take(5).ToArray();
+        UpgradeInfo[] upgrades = DatabaseAssets.AllUpgrades.Where(u => u.index == index).Take(5).ToArray();
 
-        foreach(UpgradeInfo uInfo in uAttached)
+        foreach(UpgradeInfo uInfo in upgrades)
         {
             horsepower += uInfo.horsepower;
         }
 
-        return uAttached != null;
+        return upgrades != null;
     }
 
     public static bool FindTruckHorsePower(TruckInfo truck, int index, out int horsepower)
@@ -1287,16 +1287,16 @@ public static class Database
 	{
 		int oid = results_oid;
 		lock(_syncRoot) {
-			ChampionshipEntrant[] tmp = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
+			ChampionshipEntrant[] entrants = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
 			
-			if(tmp != null) {
-				tmp = tmp.OrderByDescending(c => c.points).ToArray();
-				Trucks(tmp, out results);
+			if(entrants != null) {
+				entrants = entrants.OrderByDescending(c => c.points).ToArray();
+				Trucks(entrants, out results);
 				// Trucks come back in catalogue order, so each one takes its own entrant's values.
 				for(int i = 0; i < results.Length; i++)
 				{
 					int truck = results[i].OID;
-					ChampionshipEntrant entrant = tmp.First(c => c.truck == truck);
+					ChampionshipEntrant entrant = entrants.First(c => c.truck == truck);
 					results[i].difficulty = entrant.difficulty;
 					results[i].prevDifficulty = entrant.prevDifficulty;
 				}
@@ -1315,30 +1315,30 @@ public static class Database
 	public static bool FindChampionshipEntrants(int results_oid, out TruckInfo[] results, TruckInfo profileTruck)
 	{
 		int oid = results_oid;
-		List<ChampionshipEntrant> tmpEntrants = new List<ChampionshipEntrant>();
+		List<ChampionshipEntrant> otherEntrants = new List<ChampionshipEntrant>();
 		
 		lock(_syncRoot) {
-			ChampionshipEntrant[] tmp = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
+			ChampionshipEntrant[] entrants = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
 			
-			if(tmp != null)
+			if(entrants != null)
 			{				
-				tmp = tmp.OrderByDescending(c => c.points).ToArray();
+				entrants = entrants.OrderByDescending(c => c.points).ToArray();
 			    
-				foreach(ChampionshipEntrant c in tmp)
+				foreach(ChampionshipEntrant c in entrants)
 				{
 					if(c.truck != profileTruck.OID)
 					{
-						tmpEntrants.Add(c);
+						otherEntrants.Add(c);
 					}
 				}
 			}
 			
-			if(tmpEntrants.Count != 0) {
-				Trucks(tmpEntrants.ToArray(), out results);
+			if(otherEntrants.Count != 0) {
+				Trucks(otherEntrants.ToArray(), out results);
 				for(int i = 0; i < results.Length; i++)
 				{
 					int truck = results[i].OID;
-					ChampionshipEntrant entrant = tmpEntrants.First(c => c.truck == truck);
+					ChampionshipEntrant entrant = otherEntrants.First(c => c.truck == truck);
 					results[i].difficulty = entrant.difficulty;
 					results[i].prevDifficulty = entrant.prevDifficulty;
 				}
@@ -1436,9 +1436,9 @@ public static class Database
 		results.nextEvent++;
 		
 		ChampionshipEntrant[] entrants;
-		ChampionshipInfo rInfo;
+		ChampionshipInfo championshipInfo;
 		
-		Championship(results.championship, out rInfo);
+		Championship(results.championship, out championshipInfo);
 		FindChampionshipEntrants(results.OID, out entrants);
 		
 		int i = 0;
@@ -1452,8 +1452,8 @@ public static class Database
 					// i advances only when a position matches an entrant, so points go out in
 					// finishing order to matched trucks only. With points {10, 8, 6} and positions
 					// {5, 2, 9}, truck 5 gets 10, 2 gets 8 and 9 gets 6. If no entrant matches 2,
-					// truck 9 gets 8. The number of matches must not exceed rInfo.points.Length.
-					entrant.points += rInfo.points[i];
+					// truck 9 gets 8. The number of matches must not exceed championshipInfo.points.Length.
+					entrant.points += championshipInfo.points[i];
 					i++;
 					StoreObject(entrant);
 				}
@@ -1984,15 +1984,15 @@ public static class Database
 			StoreObject(sp);
 		}
 		
-		SystemProperty spTmp = new SystemProperty();
-		spTmp.OID = (int)SystemPropertyEnum.SoundVolume;
-		spTmp.valFloat = 1f;
-		StoreObject(spTmp);
+		SystemProperty spSound = new SystemProperty();
+		spSound.OID = (int)SystemPropertyEnum.SoundVolume;
+		spSound.valFloat = 1f;
+		StoreObject(spSound);
 		
-		SystemProperty spTmp1 = new SystemProperty();
-		spTmp1.OID = (int)SystemPropertyEnum.MusicVolume;
-		spTmp1.valFloat = 0.5f;
-		StoreObject(spTmp1);
+		SystemProperty spMusic = new SystemProperty();
+		spMusic.OID = (int)SystemPropertyEnum.MusicVolume;
+		spMusic.valFloat = 0.5f;
+		StoreObject(spMusic);
 		
 		SystemProperty spSteer = new SystemProperty();
 		spSteer.OID = (int)SystemPropertyEnum.SteeringSensitivty;
@@ -2022,18 +2022,18 @@ public static class Database
 
         if ((res.Count() % 2) == 0)
         {
-            List<DragResult> tmp = res.ToList();
+            List<DragResult> rows = res.ToList();
             List<DragResult> result = new List<DragResult>();
 
             for (int i = 0; i < res.Count(); i += 2)
             {
-                if (tmp[i].splitTotal < tmp[i + 1].splitTotal)
+                if (rows[i].splitTotal < rows[i + 1].splitTotal)
                 {
-                    result.Add(tmp[i]);
+                    result.Add(rows[i]);
                 }
                 else
                 {
-                    result.Add(tmp[i + 1]);
+                    result.Add(rows[i + 1]);
                 }
             }
             results = result.ToArray();
