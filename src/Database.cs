@@ -1270,10 +1270,9 @@ public static class Database
 	/// </summary>
 	public static bool FindChampionshipEntrants(int results_oid, out ChampionshipEntrant[] results)
 	{
-		int oid = results_oid;
 		lock(_syncRoot) {
 			if(SIAQODB.Count<ChampionshipEntrant>() > 0) {
-				results = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
+				results = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == results_oid).OrderByDescending(c => c.points).ToArray();
 			}
 			else {
 				results = null;
@@ -1285,9 +1284,8 @@ public static class Database
 	
 	public static bool FindChampionshipEntrants(int results_oid, out TruckInfo[] results)
 	{
-		int oid = results_oid;
 		lock(_syncRoot) {
-			ChampionshipEntrant[] entrants = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
+			ChampionshipEntrant[] entrants = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == results_oid).OrderByDescending(c => c.points).ToArray();
 			
 			if(entrants != null) {
 				entrants = entrants.OrderByDescending(c => c.points).ToArray();
@@ -1314,11 +1312,10 @@ public static class Database
 	/// </summary>
 	public static bool FindChampionshipEntrants(int results_oid, out TruckInfo[] results, TruckInfo profileTruck)
 	{
-		int oid = results_oid;
 		List<ChampionshipEntrant> otherEntrants = new List<ChampionshipEntrant>();
 		
 		lock(_syncRoot) {
-			ChampionshipEntrant[] entrants = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
+			ChampionshipEntrant[] entrants = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == results_oid).OrderByDescending(c => c.points).ToArray();
 			
 			if(entrants != null)
 			{				
