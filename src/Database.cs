@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
-using UnityIO = System.IO;
 
 /// <summary>
 /// Holds the single open Siaqodb store and the queries over it, together with lookups on the
@@ -115,19 +114,19 @@ public static class Database
 		
 		yield return null;
 				
-		if(!UnityIO.Directory.Exists(UnityIO.Path.Combine(DbPath, "Database"))) {
-			UnityIO.Directory.CreateDirectory(UnityIO.Path.Combine(DbPath, "Database"));
+		if(!Directory.Exists(Path.Combine(DbPath, "Database"))) {
+			Directory.CreateDirectory(Path.Combine(DbPath, "Database"));
 			Debug.Log("Database Folder");
 		}
 		
-		if(!UnityIO.Directory.Exists(UnityIO.Path.Combine(DbPath, "Database", "External"))) {
-			UnityIO.Directory.CreateDirectory(UnityIO.Path.Combine(DbPath, "Database", "External"));
+		if(!Directory.Exists(Path.Combine(DbPath, "Database", "External"))) {
+			Directory.CreateDirectory(Path.Combine(DbPath, "Database", "External"));
 			Debug.Log("Database External Folder");
 		}
 		
 		// The store lives in Database/External under persistentDataPath. Both folder levels are
 		// created above before this constructor opens it.
-		siaqodb = new Siaqodb(UnityIO.Path.Combine(DbPath, "Database", "External"));
+		siaqodb = new Siaqodb(Path.Combine(DbPath, "Database", "External"));
 		
 		// Profile seeding and the repair run before this Flush, so their writes go out together.
 		ExternalCheck();
@@ -605,12 +604,12 @@ public static class Database
 	
 	public static bool TrucksMobile(out TruckInfo[] trucks)
 	{
-		TruckInfo[] tmp;
-		Trucks(out tmp);
+		TruckInfo[] allTrucks;
+		Trucks(out allTrucks);
 		
 		// Adding 100000000 to in-app costs sorts every in-app truck after all others, as long as
 		// normal costs stay below that. An in-app truck costing 50000 sorts as 100050000.
-		tmp = tmp.OrderBy(o => o.cost + (o.isInApp ? 100000000 : 0)).ToArray();
+		allTrucks = allTrucks.OrderBy(o => o.cost + (o.isInApp ? 100000000 : 0)).ToArray();
 		
 		TruckInfo[] unlockedTrucks = new TruckInfo[0];
 		FindUnlockedTrucks(out unlockedTrucks);
@@ -620,7 +619,7 @@ public static class Database
 		// added twice. An unlocked in-app truck stays listed even when the store returns no price.
 		result.AddRange(unlockedTrucks);
 
-		foreach(TruckInfo truck in tmp)
+		foreach(TruckInfo truck in allTrucks)
 		{
 			if(truck.isInApp)
 			{
@@ -661,13 +660,13 @@ public static class Database
 	/// </summary>
 	public static bool Trucks(out TruckInfo[] trucks)
 	{
-		List<TruckInfo> defaultTrucks = DatabaseAssets.AllTrucks.Cast<TruckInfo>().Where(t => t.isInApp == false).ToList();
+		List<TruckInfo> defaultTrucks = DatabaseAssets.AllTrucks.Where(t => t.isInApp == false).ToList();
 				
 		List<TruckInfo> trucksTmp = new List<TruckInfo>();
 				
 		trucksTmp.AddRange(defaultTrucks.OrderBy(t => t.cost));
 		
-		defaultTrucks = DatabaseAssets.AllTrucks.Cast<TruckInfo>().Where(t => t.isInApp == true).ToList();
+		defaultTrucks = DatabaseAssets.AllTrucks.Where(t => t.isInApp == true).ToList();
 		trucksTmp.AddRange(defaultTrucks.OrderBy(t => t.cost));
 		
 		trucks = FilterPlatformTrucks(trucksTmp.ToList());
@@ -705,10 +704,10 @@ public static class Database
 	public static bool Trucks(int[] truck_oid, out TruckInfo[] trucks)
 	{
 		List<TruckInfo> result = new List<TruckInfo>();
-		TruckInfo[] tmp;
-		Trucks(out tmp);
+		TruckInfo[] allTrucks;
+		Trucks(out allTrucks);
 		
-		foreach(TruckInfo truck in tmp)
+		foreach(TruckInfo truck in allTrucks)
 		{
 			foreach(int oid in truck_oid)
 			{
@@ -732,10 +731,10 @@ public static class Database
 			truck_oid[i] = entrants[i].truck;
 		
 		List<TruckInfo> result = new List<TruckInfo>();
-		TruckInfo[] tmp;
-		Trucks(out tmp);
+		TruckInfo[] allTrucks;
+		Trucks(out allTrucks);
 		
-		foreach(TruckInfo truck in tmp)
+		foreach(TruckInfo truck in allTrucks)
 		{
 			foreach(int oid in truck_oid)
 			{
@@ -757,10 +756,10 @@ public static class Database
 	public static bool Levels(int[] level_oid, out LevelInfo[] levels)
 	{
 		List<LevelInfo> result = new List<LevelInfo>();
-		LevelInfo[] tmp;
-		Levels(out tmp);
+		LevelInfo[] allLevels;
+		Levels(out allLevels);
 		
-		foreach(LevelInfo level in tmp)
+		foreach(LevelInfo level in allLevels)
 		{
 			if(level_oid.Contains(level.OID)) {
 				result.Add(level);
@@ -774,12 +773,12 @@ public static class Database
 	
 	public static bool Trucks(int numberOfTrucks, bool addPlayer, TruckInfo playerTruck, out TruckInfo[] trucks)
 	{
-		TruckInfo[] tmp;
-		Trucks(out tmp);
-		List<TruckInfo> truckList = tmp.ToList();
+		TruckInfo[] allTrucks;
+		Trucks(out allTrucks);
+		List<TruckInfo> truckList = allTrucks.ToList();
 		
 		List<TruckInfo> result = new List<TruckInfo>();
-		List<int> diffInts = new List<int>();
+		List<int> pickedOids = new List<int>();
 		int[] dontPick = new int[] { 43, 44, 45, 46, 49, 50, 54 };
 		
 		// numberOfTrucks must not exceed the number of drawable trucks, which excludes the
@@ -789,12 +788,12 @@ public static class Database
 			int pick = 0;
 			do
 			{
-				pick = UnityEngine.Random.Range(0, tmp.Count());
+				pick = UnityEngine.Random.Range(0, allTrucks.Count());
 			}
-			while(diffInts.Contains(truckList[pick].OID) || truckList[pick].OID == playerTruck.OID || dontPick.Contains(truckList[pick].OID));
+			while(pickedOids.Contains(truckList[pick].OID) || truckList[pick].OID == playerTruck.OID || dontPick.Contains(truckList[pick].OID));
 			
 			result.Add(truckList[pick]);
-			diffInts.Add(truckList[pick].OID);
+			pickedOids.Add(truckList[pick].OID);
 		}
 		
 		if(addPlayer) {
@@ -809,26 +808,26 @@ public static class Database
 	
 	public static bool Truck(string displayName, out TruckInfo truck)
 	{
-		truck = DatabaseAssets.AllTrucks.Cast<TruckInfo>().Where(t => t.displayName == displayName).FirstOrDefault();
+		truck = DatabaseAssets.AllTrucks.Where(t => t.displayName == displayName).FirstOrDefault();
 		return truck != null;
 	}
 	
 	public static bool Events(int championship_oid, out EventInfo[] results)
 	{
-		results = DatabaseAssets.AllEvents.Cast<EventInfo>().Where(e => e.championship == championship_oid).OrderBy(e => e.OID).ToArray();
+		results = DatabaseAssets.AllEvents.Where(e => e.championship == championship_oid).OrderBy(e => e.OID).ToArray();
 		return results != null;
 	}
 	
 	public static bool Events(int championship_oid, int event_index, out EventInfo result)
 	{
 		// event_index must lie within the championship's event count, or the array index throws.
-		result = DatabaseAssets.AllEvents.Cast<EventInfo>().Where(e => e.championship == championship_oid).OrderBy(e => e.OID).ToArray()[event_index];
+		result = DatabaseAssets.AllEvents.Where(e => e.championship == championship_oid).OrderBy(e => e.OID).ToArray()[event_index];
 		return result != null;
 	}
 	
 	public static bool Truck(int oid, out TruckInfo truck)
 	{
-		truck = DatabaseAssets.AllTrucks.Cast<TruckInfo>().Where(t => t.OID == oid).FirstOrDefault();
+		truck = DatabaseAssets.AllTrucks.Where(t => t.OID == oid).FirstOrDefault();
 		return truck != null;
 	}
 	
@@ -885,17 +884,17 @@ public static class Database
 	
 	public static bool Upgrades(out UpgradeInfo[] upgrades)
 	{
-		upgrades = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Select(u => u).ToArray();
+		upgrades = DatabaseAssets.AllUpgrades.Select(u => u).ToArray();
 		return upgrades != null;
 	}
 	
 	public static bool Upgrades(int[] upgrade_oid, out UpgradeInfo[] upgrades)
 	{
 		List<UpgradeInfo> result = new List<UpgradeInfo>();
-		UpgradeInfo[] tmp;
-		Upgrades(out tmp);
+		UpgradeInfo[] allUpgrades;
+		Upgrades(out allUpgrades);
 		
-		foreach(UpgradeInfo upgrade in tmp)
+		foreach(UpgradeInfo upgrade in allUpgrades)
 		{
 			if(upgrade_oid.Contains(upgrade.OID)) {
 				result.Add(upgrade);
@@ -910,10 +909,10 @@ public static class Database
 	public static bool Upgrades(int[] upgrade_oid, UpgradeType type, out UpgradeInfo[] upgrades)
 	{
 		List<UpgradeInfo> result = new List<UpgradeInfo>();
-		UpgradeInfo[] tmp;
-		Upgrades(out tmp);
+		UpgradeInfo[] allUpgrades;
+		Upgrades(out allUpgrades);
 		
-		foreach(UpgradeInfo upgrade in tmp)
+		foreach(UpgradeInfo upgrade in allUpgrades)
 		{
 			if(upgrade_oid.Contains(upgrade.OID) && upgrade.type == (int)type) {
 				result.Add(upgrade);
@@ -927,14 +926,14 @@ public static class Database
 	
 	public static bool Upgrades(int index, out UpgradeInfo[] upgrades)
 	{
-		upgrades = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.index == index).OrderBy(u => u.type).ToArray();
+		upgrades = DatabaseAssets.AllUpgrades.Where(u => u.index == index).OrderBy(u => u.type).ToArray();
 		return upgrades != null;
 	}
 	
 	public static bool Upgrades(UpgradeType type, out UpgradeInfo[] upgrades)
 	{
 		int type_int = (int)type;
-		upgrades = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.type == type_int).ToArray();
+		upgrades = DatabaseAssets.AllUpgrades.Where(u => u.type == type_int).ToArray();
 		return upgrades != null;
 	}
 	
@@ -983,7 +982,7 @@ public static class Database
     public static bool FindInAppHorsePower(out int horsepower)
     {
         horsepower = 0;
-        UpgradeInfo[] upgrades = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().OrderByDescending(u => u.index).Take(5).ToArray();
+        UpgradeInfo[] upgrades = DatabaseAssets.AllUpgrades.OrderByDescending(u => u.index).Take(5).ToArray();
 
         foreach (UpgradeInfo uInfo in upgrades)
         {
@@ -999,20 +998,20 @@ public static class Database
     public static bool FindPartHorsePower(int index, out int horsepower)
     {
         horsepower = 0;
-        UpgradeInfo[] uAttached = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.index == index).Take(5).ToArray();
+        UpgradeInfo[] upgrades = DatabaseAssets.AllUpgrades.Where(u => u.index == index).Take(5).ToArray();
 
-        foreach(UpgradeInfo uInfo in uAttached)
+        foreach(UpgradeInfo uInfo in upgrades)
         {
             horsepower += uInfo.horsepower;
         }
 
-        return uAttached != null;
+        return upgrades != null;
     }
 
     public static bool FindTruckHorsePower(TruckInfo truck, int index, out int horsepower)
     {
         horsepower = truck.horsepower;
-        UpgradeInfo[] uInfo = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.index == index).Take(5).ToArray();
+        UpgradeInfo[] uInfo = DatabaseAssets.AllUpgrades.Where(u => u.index == index).Take(5).ToArray();
 
         foreach (UpgradeInfo u in uInfo)
         {
@@ -1024,20 +1023,20 @@ public static class Database
 	
 	public static bool Upgrade(int upgrade_oid, out UpgradeInfo upgrade)
 	{
-		upgrade = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.OID == upgrade_oid).FirstOrDefault();
+		upgrade = DatabaseAssets.AllUpgrades.Where(u => u.OID == upgrade_oid).FirstOrDefault();
 		return upgrade != null;
 	}
 	
 	public static bool Upgrade(UpgradeType type, int index, out UpgradeInfo upgrade)
 	{
 		int type_int = (int)type;
-		upgrade = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.type == type_int && u.index == index).FirstOrDefault();
+		upgrade = DatabaseAssets.AllUpgrades.Where(u => u.type == type_int && u.index == index).FirstOrDefault();
 		return upgrade != null;
 	}
 	
 	public static bool Upgrade(int type, int index, out UpgradeInfo upgrade)
 	{
-		upgrade = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.type == type && u.index == index).FirstOrDefault();
+		upgrade = DatabaseAssets.AllUpgrades.Where(u => u.type == type && u.index == index).FirstOrDefault();
 		return upgrade != null;
 	}
 
@@ -1064,7 +1063,7 @@ public static class Database
 	{
 		int truck_oid = truck.OID;
 		
-		UpgradeInfo[] unlocked = DatabaseAssets.AllUpgrades.Cast<UpgradeInfo>().Where(u => u.unlocked == true).ToArray();
+		UpgradeInfo[] unlocked = DatabaseAssets.AllUpgrades.Where(u => u.unlocked == true).ToArray();
         UpgradeUnlocked[] access = SIAQODB.Query<UpgradeUnlocked>().Where(u => u.truck == truck_oid).ToArray();
         if (access != null)
 		{
@@ -1271,10 +1270,9 @@ public static class Database
 	/// </summary>
 	public static bool FindChampionshipEntrants(int results_oid, out ChampionshipEntrant[] results)
 	{
-		int oid = results_oid;
 		lock(_syncRoot) {
 			if(SIAQODB.Count<ChampionshipEntrant>() > 0) {
-				results = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
+				results = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == results_oid).OrderByDescending(c => c.points).ToArray();
 			}
 			else {
 				results = null;
@@ -1286,18 +1284,17 @@ public static class Database
 	
 	public static bool FindChampionshipEntrants(int results_oid, out TruckInfo[] results)
 	{
-		int oid = results_oid;
 		lock(_syncRoot) {
-			ChampionshipEntrant[] tmp = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
+			ChampionshipEntrant[] entrants = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == results_oid).OrderByDescending(c => c.points).ToArray();
 			
-			if(tmp != null) {
-				tmp = tmp.OrderByDescending(c => c.points).ToArray();
-				Trucks(tmp, out results);
+			if(entrants != null) {
+				entrants = entrants.OrderByDescending(c => c.points).ToArray();
+				Trucks(entrants, out results);
 				// Trucks come back in catalogue order, so each one takes its own entrant's values.
 				for(int i = 0; i < results.Length; i++)
 				{
 					int truck = results[i].OID;
-					ChampionshipEntrant entrant = tmp.First(c => c.truck == truck);
+					ChampionshipEntrant entrant = entrants.First(c => c.truck == truck);
 					results[i].difficulty = entrant.difficulty;
 					results[i].prevDifficulty = entrant.prevDifficulty;
 				}
@@ -1315,31 +1312,30 @@ public static class Database
 	/// </summary>
 	public static bool FindChampionshipEntrants(int results_oid, out TruckInfo[] results, TruckInfo profileTruck)
 	{
-		int oid = results_oid;
-		List<ChampionshipEntrant> tmpEntrants = new List<ChampionshipEntrant>();
+		List<ChampionshipEntrant> otherEntrants = new List<ChampionshipEntrant>();
 		
 		lock(_syncRoot) {
-			ChampionshipEntrant[] tmp = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == oid).OrderByDescending(c => c.points).ToArray();
+			ChampionshipEntrant[] entrants = SIAQODB.Query<ChampionshipEntrant>().Where(c => c.results == results_oid).OrderByDescending(c => c.points).ToArray();
 			
-			if(tmp != null)
+			if(entrants != null)
 			{				
-				tmp = tmp.OrderByDescending(c => c.points).ToArray();
+				entrants = entrants.OrderByDescending(c => c.points).ToArray();
 			    
-				foreach(ChampionshipEntrant c in tmp)
+				foreach(ChampionshipEntrant c in entrants)
 				{
 					if(c.truck != profileTruck.OID)
 					{
-						tmpEntrants.Add(c);
+						otherEntrants.Add(c);
 					}
 				}
 			}
 			
-			if(tmpEntrants.Count != 0) {
-				Trucks(tmpEntrants.ToArray(), out results);
+			if(otherEntrants.Count != 0) {
+				Trucks(otherEntrants.ToArray(), out results);
 				for(int i = 0; i < results.Length; i++)
 				{
 					int truck = results[i].OID;
-					ChampionshipEntrant entrant = tmpEntrants.First(c => c.truck == truck);
+					ChampionshipEntrant entrant = otherEntrants.First(c => c.truck == truck);
 					results[i].difficulty = entrant.difficulty;
 					results[i].prevDifficulty = entrant.prevDifficulty;
 				}
@@ -1437,9 +1433,9 @@ public static class Database
 		results.nextEvent++;
 		
 		ChampionshipEntrant[] entrants;
-		ChampionshipInfo rInfo;
+		ChampionshipInfo championshipInfo;
 		
-		Championship(results.championship, out rInfo);
+		Championship(results.championship, out championshipInfo);
 		FindChampionshipEntrants(results.OID, out entrants);
 		
 		int i = 0;
@@ -1453,8 +1449,8 @@ public static class Database
 					// i advances only when a position matches an entrant, so points go out in
 					// finishing order to matched trucks only. With points {10, 8, 6} and positions
 					// {5, 2, 9}, truck 5 gets 10, 2 gets 8 and 9 gets 6. If no entrant matches 2,
-					// truck 9 gets 8. The number of matches must not exceed rInfo.points.Length.
-					entrant.points += rInfo.points[i];
+					// truck 9 gets 8. The number of matches must not exceed championshipInfo.points.Length.
+					entrant.points += championshipInfo.points[i];
 					i++;
 					StoreObject(entrant);
 				}
@@ -1588,7 +1584,7 @@ public static class Database
 	
 	public static bool Championship(int championship_oid, out ChampionshipInfo result)
 	{
-		result = DatabaseAssets.AllChampionships.Cast<ChampionshipInfo>().Where(r => r.OID == championship_oid).FirstOrDefault();
+		result = DatabaseAssets.AllChampionships.Where(r => r.OID == championship_oid).FirstOrDefault();
 		return result != null;
 	}
 	
@@ -1846,7 +1842,7 @@ public static class Database
 	
 	public static bool Level(int oid, out LevelInfo level)
 	{
-		level = DatabaseAssets.AllLevels.Cast<LevelInfo>().Where(li => li.OID == oid).FirstOrDefault();		
+		level = DatabaseAssets.AllLevels.Where(li => li.OID == oid).FirstOrDefault();		
 		return level != null;
 	}
 	
@@ -1855,7 +1851,7 @@ public static class Database
         // The catalogue is copied on the first call and reused afterwards.
         if (savedLevels == null)
         {
-            savedLevels = DatabaseAssets.AllLevels.Cast<LevelInfo>().Select(li => li).ToArray();
+            savedLevels = DatabaseAssets.AllLevels.Select(li => li).ToArray();
         }
 
         levels = savedLevels;
@@ -1985,15 +1981,15 @@ public static class Database
 			StoreObject(sp);
 		}
 		
-		SystemProperty spTmp = new SystemProperty();
-		spTmp.OID = (int)SystemPropertyEnum.SoundVolume;
-		spTmp.valFloat = 1f;
-		StoreObject(spTmp);
+		SystemProperty spSound = new SystemProperty();
+		spSound.OID = (int)SystemPropertyEnum.SoundVolume;
+		spSound.valFloat = 1f;
+		StoreObject(spSound);
 		
-		SystemProperty spTmp1 = new SystemProperty();
-		spTmp1.OID = (int)SystemPropertyEnum.MusicVolume;
-		spTmp1.valFloat = 0.5f;
-		StoreObject(spTmp1);
+		SystemProperty spMusic = new SystemProperty();
+		spMusic.OID = (int)SystemPropertyEnum.MusicVolume;
+		spMusic.valFloat = 0.5f;
+		StoreObject(spMusic);
 		
 		SystemProperty spSteer = new SystemProperty();
 		spSteer.OID = (int)SystemPropertyEnum.SteeringSensitivty;
@@ -2023,18 +2019,18 @@ public static class Database
 
         if ((res.Count() % 2) == 0)
         {
-            List<DragResult> tmp = res.ToList();
+            List<DragResult> rows = res.ToList();
             List<DragResult> result = new List<DragResult>();
 
             for (int i = 0; i < res.Count(); i += 2)
             {
-                if (tmp[i].splitTotal < tmp[i + 1].splitTotal)
+                if (rows[i].splitTotal < rows[i + 1].splitTotal)
                 {
-                    result.Add(tmp[i]);
+                    result.Add(rows[i]);
                 }
                 else
                 {
-                    result.Add(tmp[i + 1]);
+                    result.Add(rows[i + 1]);
                 }
             }
             results = result.ToArray();
