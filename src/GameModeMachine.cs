@@ -102,7 +102,7 @@ public class GameModeMachine : MonoBehaviour
             // loadFrames reaches zero, then opens nextGameMode on the following Update.
             loading = true;
             startLoad = Time.realtimeSinceStartup;
-			nextGameMode = (GameModeBase)value;
+			nextGameMode = value;
 
             if(UICameraOrtho.Instance!=null && UICameraOrtho.Instance.camera!=null)
             {    
