@@ -43,20 +43,20 @@ public class GameModeMachine : MonoBehaviour
         }
     }
 
-    public static void Pause(bool val)
+    public static void Pause(bool paused)
     {
-        Pause(val, true);
+        Pause(paused, true);
     }
 
     /// <summary>
     /// Pausable objects are looked up on every call, so only objects present at that moment are
     /// told about the pause. pauseAnimations is not read here.
     /// </summary>
-    public static void Pause(bool val, bool pauseAnimations)
+    public static void Pause(bool paused, bool pauseAnimations)
     {
-        isPaused = val;
+        isPaused = paused;
 
-        if (val == true)
+        if (paused == true)
         {
             Time.timeScale = 0.0f;
 
