@@ -51,9 +51,9 @@ using SD.Tools.Algorithmia.Timers;
         public GameModePractice(int level, bool cameraPan)
         {
 
-            LevelInfo l;
-            Database.Level(level, out l);
-            LevelInfo.Current = l;
+            LevelInfo levelInfo;
+            Database.Level(level, out levelInfo);
+            LevelInfo.Current = levelInfo;
 
             TruckInfo trk;
             Database.Truck(Database.Profile.truck, out trk);
@@ -80,10 +80,10 @@ using SD.Tools.Algorithmia.Timers;
         /// freestyle start instead of being created again. Either path ends in TruckLoaded, with id
         /// 0 for the reused truck.
         /// </summary>
-        public void LevelLoaded(Level l, int id)
+        public void LevelLoaded(Level level, int id)
         {
-            loadedLevel = l;
-            l.Initialise(EventInfoType.Freestyle,false);
+            loadedLevel = level;
+            level.Initialise(EventInfoType.Freestyle,false);
             
             if (!Generator.Trucks.PlayerTruck)
                 Generator.Trucks.Create("player", player, loadedLevel.FreestyleStartPosition.position, Quaternion.Euler(0, loadedLevel.FreestyleStartPosition.rotation.eulerAngles.y, 0), TruckLoaded);
