@@ -188,8 +188,7 @@ using SD.Tools.Algorithmia.Timers;
 
             Generator.Levels.Create(LevelInfo.Current.prefab, "GameModePractice", Vector3.zero, Quaternion.identity, LevelLoaded, 1);
 
-            var uibutton = Generator.UI.CreateImmediate("ui_button_drive", "ui_button_drive", "ui_button_drive");
-            uibutton.GetComponent<Menu>().Visibility = false;
+            Generator.UI.CreateImmediate("ui_button_drive", "ui_button_drive", "ui_button_drive").GetComponent<Menu>().Visibility = false;
             UIButtonDrive.Instance.ButtonPause.SetInputDelegate(PauseDelegate);
             UIButtonDrive.Instance.Mode(GetType());
             UIManager.instance.SetMouseTouchPtrListener(InputDelegate);
