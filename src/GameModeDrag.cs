@@ -227,10 +227,10 @@ public class GameModeDrag : GameModeBase
 		DamageTarget.PrepareAll();
 	}
 
-	private void LevelLoaded(Level l, int id)
+	private void LevelLoaded(Level level, int id)
 	{
-		loadedLevel = l;
-		l.Initialise (EventInfoType.Drag, false);
+		loadedLevel = level;
+		level.Initialise (EventInfoType.Drag, false);
 	}
 
 	private void HideEndRound()
@@ -873,13 +873,13 @@ public class GameModeDrag : GameModeBase
 		
 		for (int r = 0; r < 8; r++)
 		{
-			TruckInfo temp;
-			InfoExtensions.FindTruckInfo(trucks, fixture.RoundEntrants[r].truck, out temp);
+			TruckInfo truck;
+			InfoExtensions.FindTruckInfo(trucks, fixture.RoundEntrants[r].truck, out truck);
 			
 			UIEndRoundItem item = Generator.UI.CreateImmediate("ui_end_round_item", "DragPersist", "ui_end_round_item", endRound.transform, endRound.qualifyPositions[r].transform.localPosition, Quaternion.identity).GetComponent<UIEndRoundItem>();
 			
 			item.OID = fixture.RoundEntrants[r].truck;
-			item.text.Text = temp.displayName;
+			item.text.Text = truck.displayName;
 			
 			item.transform.position = endRound.qualifyPositions[r].position;
 			
@@ -1002,8 +1002,8 @@ public class GameModeDrag : GameModeBase
 		
 		for (int r = 0; r < 8; r++)
 		{
-			TruckInfo temp;
-			Database.Truck(order[start + r].truck, out temp);
+			TruckInfo truck;
+			Database.Truck(order[start + r].truck, out truck);
 			
 			UIEndDragListItem item = endQualify.dragItem[r];
 			
@@ -1040,7 +1040,7 @@ public class GameModeDrag : GameModeBase
 			}
 			
 			item.seconds.Text = TimeHelperS.SSmmmDot(order[start + r].Total);
-			item.displayName.Text = temp.displayName;
+			item.displayName.Text = truck.displayName;
 			item.position.Text = string.Format("{0}", start + r + 1);
 			// Each row shows its gap to the fastest time: 10.550 against a leader's 10.200 shows
 			// +0.350.
@@ -1061,10 +1061,10 @@ public class GameModeDrag : GameModeBase
 		}
 	}
 	
-	private void AddKnockout(int x)
+	private void AddKnockout(int index)
 	{
 		if(endRound != null)
-			endRound.items[x].text.renderer.material = endRound.knockedout;
+			endRound.items[index].text.renderer.material = endRound.knockedout;
 	}
 	
 	private void EndFinal()
@@ -1155,7 +1155,7 @@ public class GameModeDrag : GameModeBase
 		// The repair charge is capped first at 5000 and then at half the prize. With damage 3000,
 		// two wheels (1000) and a prize of 6000, the charge is 3000. With no prize money, nothing
 		// is charged.
-		var u = (int) Mathf.Clamp(Mathf.Clamp(Mathf.RoundToInt(damage + wheels), 0, 5000), 0f, win * 0.5f);
+		var repairs = (int) Mathf.Clamp(Mathf.Clamp(Mathf.RoundToInt(damage + wheels), 0, 5000), 0f, win * 0.5f);
 
 		positionScreen = endScreen.positions;
 
@@ -1172,14 +1172,14 @@ public class GameModeDrag : GameModeBase
 			Delayed.Add(endScreen.AddSponsor, sponsor, Database.MultiplierCash(), initialDelay, "AddSponsor");
 			initialDelay += 1.5f;
 		}
-		if (u != 0)
-			Delayed.Add(endScreen.AddRepairs, -u, initialDelay, "AddRepairs");
+		if (repairs != 0)
+			Delayed.Add(endScreen.AddRepairs, -repairs, initialDelay, "AddRepairs");
 		
-		TruckInfo rem;
+		TruckInfo rowTruck;
 		TruckInfo[] trucks;
 		Database.Trucks(out trucks);
 		// Truck 1 is a fallback name for a row whose OID matches no truck.
-		Database.Truck(1, out rem);
+		Database.Truck(1, out rowTruck);
 		
 		int position = fixture.FindOverallPosition(Database.Profile.truck);
 		
@@ -1192,10 +1192,10 @@ public class GameModeDrag : GameModeBase
 		{
 			for (int c = 0; c != trucks.Length; ++c)
 				if (trucks[c].OID == fixture.Results.positions[start + r])
-					rem = trucks[c];
+					rowTruck = trucks[c];
 			
 			positionScreen.item[r].position.Text = ((float)(start + r + 1)).ToOrdinal();
-			positionScreen.item[r].score.Text = rem.displayName;
+			positionScreen.item[r].score.Text = rowTruck.displayName;
 			positionScreen.item[r].points.Text = string.Empty;
 			positionScreen.item[r].cash.Text = this.levelInfo.positionEarnings[start + r].ToString("c0");
 			
@@ -1213,10 +1213,10 @@ public class GameModeDrag : GameModeBase
 		{
 			for (int c = 0; c != trucks.Length; ++c)
 				if (trucks[c].OID == fixture.Results.positions[0])
-					rem = trucks[c];
+					rowTruck = trucks[c];
 
 			positionScreen.first.position.Text = "1st";
-			positionScreen.first.score.Text = rem.displayName;
+			positionScreen.first.score.Text = rowTruck.displayName;
 			positionScreen.first.points.Text = string.Empty;
 			positionScreen.first.cash.Text = this.levelInfo.positionEarnings[0].ToString("c0");
 		}
@@ -1250,7 +1250,7 @@ public class GameModeDrag : GameModeBase
 		
 		EZAnimator.instance.EndAll();
 		endRound.Visibility = true;
-		int q = 0;
+		int quarterSlot = 0;
 		
 		for (int r = 0; r < 8; r++)
 		{
@@ -1266,8 +1266,8 @@ public class GameModeDrag : GameModeBase
 				item.OID = endRound.items[r].OID;
 				
 				FadeTextAlpha.Do(item.text, EZAnimation.ANIM_MODE.FromTo, new Color(1f, 1f, 1f, 0f), new Color(1f, 1f, 1f, 1f), EZAnimation.linear, 0.5f, 1f);
-				AnimatePosition.Do(item.gameObject, EZAnimation.ANIM_MODE.To, endRound.quarterPositions[q].position, EZAnimation.linear, 0.5f, 0.5f);
-				q++;
+				AnimatePosition.Do(item.gameObject, EZAnimation.ANIM_MODE.To, endRound.quarterPositions[quarterSlot].position, EZAnimation.linear, 0.5f, 0.5f);
+				quarterSlot++;
 				
 				endRound.items.Add(item);
 			}
@@ -1302,7 +1302,7 @@ public class GameModeDrag : GameModeBase
 			FinishDrag();
 			
 			endRound.Visibility = true;
-			int s = 0;
+			int semiSlot = 0;
 			
 			for (int r = 8; r < 12; r++)
 			{
@@ -1317,8 +1317,8 @@ public class GameModeDrag : GameModeBase
 					item.OID = endRound.items[r].OID;
 					
 					FadeTextAlpha.Do(item.text, EZAnimation.ANIM_MODE.FromTo, new Color(1f, 1f, 1f, 0f), new Color(1f, 1f, 1f, 1f), EZAnimation.linear, 0.5f, 1f);
-					AnimatePosition.Do(item.gameObject, EZAnimation.ANIM_MODE.To, endRound.semiPositions[s].position, EZAnimation.linear, 0.5f, 0.5f);
-					s++;
+					AnimatePosition.Do(item.gameObject, EZAnimation.ANIM_MODE.To, endRound.semiPositions[semiSlot].position, EZAnimation.linear, 0.5f, 0.5f);
+					semiSlot++;
 					
 					endRound.items.Add(item);
 				}
