@@ -1194,7 +1194,7 @@ public class GameModeDrag : GameModeBase
 				if (trucks[c].OID == fixture.Results.positions[start + r])
 					rowTruck = trucks[c];
 			
-			positionScreen.item[r].position.Text = ((float)(start + r + 1)).ToOrdinal();
+			positionScreen.item[r].position.Text = (start + r + 1).ToOrdinal();
 			positionScreen.item[r].score.Text = rowTruck.displayName;
 			positionScreen.item[r].points.Text = string.Empty;
 			positionScreen.item[r].cash.Text = this.levelInfo.positionEarnings[start + r].ToString("c0");
