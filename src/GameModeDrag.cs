@@ -694,7 +694,7 @@ public class GameModeDrag : GameModeBase
 		{
 			GetEnterDown();
 		}
-		else if (PlayerActions.Cancel.IsPressed && PlayerActions.Cancel.HasChanged && !UIPause.IsPaused && (int) State > 2 && UIButtonDrive.Instance != null && UIButtonDrive.Instance.Visibility)
+		else if (PlayerActions.Cancel.IsPressed && PlayerActions.Cancel.HasChanged && !UIPause.IsPaused && State > GameModeDragState.Lights && UIButtonDrive.Instance != null && UIButtonDrive.Instance.Visibility)
 		{
 			UIPause.IsPaused = true;
 		}
