@@ -59,23 +59,23 @@ public class GameModeFreestyle : GameModeBase {
 	private bool levelUnlocked;
 	
 	public GameModeFreestyle(int level, bool cameraPan) {
-		LevelInfo l;
-		Database.Level(level, out l);
-		LevelInfo.Current = l;
+		LevelInfo levelInfo;
+		Database.Level(level, out levelInfo);
+		LevelInfo.Current = levelInfo;
 		
-		TruckInfo t;
-		Database.Truck(Database.Profile.truck, out t);
+		TruckInfo truck;
+		Database.Truck(Database.Profile.truck, out truck);
 		// Requests 11 rivals for the player's truck, matching the 12-slot standings.
-		Database.Trucks(11, true, t, out competitors);
+		Database.Trucks(11, true, truck, out competitors);
 		Database.SetDifficulties(ref competitors);			
 		skipCameraPan = cameraPan;
 		ChampionshipInfo.Current = null;
 	}
 	
 	public GameModeFreestyle(int level, ChampionshipResults championship, bool cameraPan) {
-		LevelInfo l;
-		Database.Level(level, out l);
-		LevelInfo.Current = l;
+		LevelInfo levelInfo;
+		Database.Level(level, out levelInfo);
+		LevelInfo.Current = levelInfo;
 		championshipResults = championship;
 		Database.FindChampionshipEntrants(championship.OID, out competitors);
 		skipCameraPan = cameraPan;
@@ -89,9 +89,9 @@ public class GameModeFreestyle : GameModeBase {
 		}
 	}
 	
-	public void LevelLoaded(Level l, int id)
+	public void LevelLoaded(Level level, int id)
 	{               
-		loadedLevel = l;
+		loadedLevel = level;
 		loadedLevel.Initialise(EventInfoType.Freestyle, false);		
 		// The first load creates the player truck. A restart reuses the existing one and moves it
 		// to the start point, keeping only its yaw.
@@ -316,12 +316,12 @@ public class GameModeFreestyle : GameModeBase {
 		int position = 12;
 		var resultsList = new List<FreestyleResult>();
 		foreach (var score in scores) {
-			var t = score.truck;
+			var truck = score.truck;
 			var fr = new FreestyleResult();
 			fr.results = freestyleResults.OID;
-			fr.truck = t.OID;
+			fr.truck = truck.OID;
 			fr.points = score.score;
-			fr.isPlayer = t.OID == Database.Profile.truck;
+			fr.isPlayer = truck.OID == Database.Profile.truck;
 			fr.position = position--;
 			fr.level = LevelInfo.Current.OID;
 			if (fr.isPlayer) {
