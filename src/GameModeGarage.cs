@@ -376,19 +376,19 @@ public class GameModeFreestyle : GameModeBase {
 		// The damage total is scaled by the level offset and clamped to at most 10000, then
 		// multiplied by 10000. It is capped again when the repair bill is computed.
 		float damageMoney  = 10000 * Mathf.Clamp(Generator.Trucks.PlayerTruck.DamageController.Total * LevelInfo.Current.damageOffset, 0, 10000);
-		float wheelBonus   = 500 * Generator.Trucks.PlayerTruck.DamageController.destroyedWheels;
+		float wheelMoney   = 500 * Generator.Trucks.PlayerTruck.DamageController.destroyedWheels;
 		// Sponsorship is points times the level multiplier, divided by the number of stuck tricks
 		// (at least 1), then capped to 0..5000. For example, 200000 points × 0.05 / 4 tricks =
 		// 2500.
-		int   freestyleTotal = (int) Mathf.Clamp(Mathf.Max(Mathf.Clamp(result.points,0,10000000) * LevelInfo.Current.sponsorshipMultiplier / Mathf.Max(Generator.Trucks.PlayerTruck.TrickController.StuckTricks,1),0),0,5000);
+		int   sponsorship    = (int) Mathf.Clamp(Mathf.Max(Mathf.Clamp(result.points,0,10000000) * LevelInfo.Current.sponsorshipMultiplier / Mathf.Max(Generator.Trucks.PlayerTruck.TrickController.StuckTricks,1),0),0,5000);
 		if (UIScreenshot.facebookPhoto) {
-			freestyleTotal += GameVars.PhotoReward;
+			sponsorship += GameVars.PhotoReward;
 		}
 		// `position` is 1-based, so `positionEarnings` must have at least 12 entries.
 		var entryWinnings = LevelInfo.Current.positionEarnings[result.position - 1];
 		// The repair bill is capped at 5000 and also at half the position winnings. A last place
 		// that pays nothing therefore incurs no repair bill.
-		int   repairBill     = (int) Mathf.Clamp(Mathf.Clamp(Mathf.RoundToInt(damageMoney + wheelBonus), 0,5000),
+		int   repairBill     = (int) Mathf.Clamp(Mathf.Clamp(Mathf.RoundToInt(damageMoney + wheelMoney), 0,5000),
 		                                         0, entryWinnings * 0.5f);
 		positionScreen = endScreen.positions;
 		// Winnings, sponsorship and repairs appear 1.5 s apart. A skipped zero amount also skips
@@ -398,8 +398,8 @@ public class GameModeFreestyle : GameModeBase {
 			Delayed.Add(endScreen.AddWinnings, entryWinnings, Database.MultiplierCash(), delay, "AddWinnings");
 			delay += 1.5f;
 		}
-		if (freestyleTotal != 0) {
-			Delayed.Add(endScreen.AddSponsor,  freestyleTotal, Database.MultiplierCash(), delay, "AddSponsor");
+		if (sponsorship != 0) {
+			Delayed.Add(endScreen.AddSponsor,  sponsorship, Database.MultiplierCash(), delay, "AddSponsor");
 			delay += 1.5f;
 		}
 		if (repairBill != 0) {
@@ -407,7 +407,7 @@ public class GameModeFreestyle : GameModeBase {
 		}
 		
 		int position = 0;		
-		TruckInfo playerTruck = null;
+		TruckInfo rowTruck = null;
 		// Results are re-sorted from highest to lowest points, so index 0 is the winner.
 		results = results.OrderByDescending(r => r.points).ToArray();
 		freestyleResults.positions = new int[12];
@@ -428,16 +428,16 @@ public class GameModeFreestyle : GameModeBase {
 		int index = Mathf.Clamp(playerIndex - 2,0,7);
 		position = index;
 		for (int i = 0; i < 5; i++) {
-			// Truck names are looked up by OID. If none matches, `playerTruck` keeps the previous
+			// Truck names are looked up by OID. If none matches, `rowTruck` keeps the previous
 			// row's truck, or stays null on the first row.
 			for (int d = 0; d < trucks.Length; d++) {
 				if (trucks[d].OID == results[index + i].truck) {
-					playerTruck = trucks[d];
+					rowTruck = trucks[d];
 				}
 			}
 	
 			positionScreen.item[i].position.Text = ((float)(position + 1)).ToOrdinal();
-			positionScreen.item[i].score.Text = playerTruck.displayName;
+			positionScreen.item[i].score.Text = rowTruck.displayName;
 			positionScreen.item[i].points.Text = results[index + i].points == 0 ? "0": results[index + i].points.ToString("#,###");
 			positionScreen.item[i].cash.Text = LevelInfo.Current.positionEarnings[results[index + i].position - 1].ToString("c0");
 			
@@ -465,11 +465,11 @@ public class GameModeFreestyle : GameModeBase {
 		if (playerIndex >= 3) {
 			for (int d = 0; d < trucks.Length; d++) {
 				if (trucks[d].OID == results[0].truck) {
-					playerTruck = trucks[d];
+					rowTruck = trucks[d];
 				}
 			}
 			positionScreen.first.position.Text = "1st";
-			positionScreen.first.score.Text = playerTruck.displayName;
+			positionScreen.first.score.Text = rowTruck.displayName;
 			positionScreen.first.points.Text = results[0].points == 0 ? "0" :results[0].points.ToString("#,###");
 			positionScreen.first.cash.Text = LevelInfo.Current.positionEarnings[results[0].position - 1].ToString("c0");			
 			
