@@ -278,7 +278,7 @@ public class GameModeFreestyle : GameModeBase {
 
 		// Seeding from the player's trick total means the same total always produces the same
 		// rival scores, so a replayed run with an identical total sees identical standings.
-		UnityEngine.Random.seed = (int) Generator.Trucks.PlayerTruck.TrickController.Total;
+		UnityEngine.Random.seed = Generator.Trucks.PlayerTruck.TrickController.Total;
 
 		for (int c = 0; c <= (competitors.Length - 1); c++)
 		{
@@ -436,7 +436,7 @@ public class GameModeFreestyle : GameModeBase {
 				}
 			}
 	
-			positionScreen.item[i].position.Text = ((float)(position + 1)).ToOrdinal();
+			positionScreen.item[i].position.Text = (position + 1).ToOrdinal();
 			positionScreen.item[i].score.Text = rowTruck.displayName;
 			positionScreen.item[i].points.Text = results[index + i].points == 0 ? "0": results[index + i].points.ToString("#,###");
 			positionScreen.item[i].cash.Text = LevelInfo.Current.positionEarnings[results[index + i].position - 1].ToString("c0");
