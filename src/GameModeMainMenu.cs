@@ -17,7 +17,7 @@ public class GameModeMainMenu : GameModeBase
     lint selectedLevel;
     LevelDisplay currentDisplayLevel;
 
-    GameObject list;
+    GameObject pivot;
     public CameraPivotChampionship championshipPivot;
     public Vector3 cameraRotatePosition;
     public Quaternion cameraRotateRotation;
@@ -259,10 +259,10 @@ public class GameModeMainMenu : GameModeBase
 
         // This empty object is the pivot the menu camera orbits and the point trucks are placed
         // at. Close clears the cameras that belong to it.
-        list = new GameObject("TARGET");
-        list.transform.position = new Vector3(-25.97f, -0.3f, -4.19f);
+        pivot = new GameObject("TARGET");
+        pivot.transform.position = new Vector3(-25.97f, -0.3f, -4.19f);
 
-        cameraRotate = (CameraRotate)Generator.Cameras.CreateRotate("ui_truck_camera", list, list.transform, 10f);
+        cameraRotate = (CameraRotate)Generator.Cameras.CreateRotate("ui_truck_camera", pivot, pivot.transform, 10f);
         cameraRotate.idealYAngle = 4;
         cameraRotate.useIdealYAngle = true;
         cameraRotate.defaultFov = 33f;
@@ -1032,7 +1032,7 @@ public class GameModeMainMenu : GameModeBase
         GameModeMachine.Instance.StopCoroutine(removeAdsLoop);
 
         UINews.Cancel();
-        Generator.Cameras.ClearAllFromOwner(list);
+        Generator.Cameras.ClearAllFromOwner(pivot);
         Generator.Trucks.ClearAll();
         Generator.Objects.ClearAllFromType("display_level");
         Generator.Objects.ClearAllFromType("GameModeMainMenu");
@@ -1282,12 +1282,12 @@ public class GameModeMainMenu : GameModeBase
                 // from 2 to 3 starts the new truck 10 units to the camera's right, and going from
                 // 3 to 2 starts it 10 units to the left. For an equal index with force set,
                 // Mathf.Sign(0) returns 1 in Unity, so it enters from the right.
-                Generator.Trucks.Create("truck_list_selection_" + index.ToString(), truckList[index], list.transform.position + cameraRotate.transform.right * Mathf.Sign(index - selectedTruck.Value) * 10.0f, list.transform.rotation, TruckLoaded, index);
+                Generator.Trucks.Create("truck_list_selection_" + index.ToString(), truckList[index], pivot.transform.position + cameraRotate.transform.right * Mathf.Sign(index - selectedTruck.Value) * 10.0f, pivot.transform.rotation, TruckLoaded, index);
             }
             else
             {
                 Generator.Trucks.ClearAll();
-                Generator.Trucks.Create("truck_list_selection_" + index.ToString(), truckList[index], list.transform.position + cameraRotate.transform.right *  Mathf.Sign(index - selectedTruck.Value) * 10.0f, list.transform.rotation, TruckLoaded, index);
+                Generator.Trucks.Create("truck_list_selection_" + index.ToString(), truckList[index], pivot.transform.position + cameraRotate.transform.right *  Mathf.Sign(index - selectedTruck.Value) * 10.0f, pivot.transform.rotation, TruckLoaded, index);
             }
             // previousValue records the index that was showing before this change.
             previousValue = selectedTruck.Value;
