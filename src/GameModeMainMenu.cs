@@ -349,14 +349,14 @@ public class GameModeMainMenu : GameModeBase
     {
         if (PlayerPrefs.GetInt("GRIM_DEAL", 0) == 0)
         {
-            var k = Resources.Load<Texture2D>("Assets/Textures/GrimImage");
+            var grimImage = Resources.Load<Texture2D>("Assets/Textures/GrimImage");
 
             GenericStoreProduct truckProd;
             // The GRIM prompt needs store info for TRUCK_59, and none of IAP 70, 51 and 52 owned.
             if (Store.GetProductInfo(Store.PRODUCT_ID.TRUCK_59, out truckProd) && !Database.GetIAPAvailable(70) && !Database.GetIAPAvailable(51) && !Database.GetIAPAvailable(52))
             {
                 Generator.UI.Confirm(StarterPack,
-            string.Format("Get GRIM for {0}!", truckProd.formattedPrice), k, "[#00FF00]Buy", "[#808080]No");
+            string.Format("Get GRIM for {0}!", truckProd.formattedPrice), grimImage, "[#00FF00]Buy", "[#808080]No");
 
             }
         }
@@ -938,11 +938,11 @@ public class GameModeMainMenu : GameModeBase
             MainMenu.Instance.stat_points.Text = "0"; ;
         }
 
-        GameEntities.DragResult dragsSore;
+        GameEntities.DragResult dragScore;
 
-        if (Database.GetDragScore(levelList[selectedLevel.Value].OID, out dragsSore))
+        if (Database.GetDragScore(levelList[selectedLevel.Value].OID, out dragScore))
         {
-            MainMenu.Instance.stat_time.Text = TimeHelperS.SSmmmDot(dragsSore.Total);
+            MainMenu.Instance.stat_time.Text = TimeHelperS.SSmmmDot(dragScore.Total);
         }
         else
         {
@@ -1141,11 +1141,11 @@ public class GameModeMainMenu : GameModeBase
         }
     }
 
-    void OnSwipe(SwipeInfo sw)
+    void OnSwipe(SwipeInfo swipe)
     {
         // A swipe counts only if it is faster than 500 and more than 1 second has passed since the
         // last accepted swipe. A swipe toward negative x (leftward) moves to the next item.
-        if (Time.time - lastSwipe > 1.0f && sw.speed > 500)
+        if (Time.time - lastSwipe > 1.0f && swipe.speed > 500)
         {
             // Swipes are ignored while any of these overlay menus is open, so paging never happens
             // behind a dialog.
@@ -1153,7 +1153,7 @@ public class GameModeMainMenu : GameModeBase
             {
                 if (state == GameModeMainMenuState.Truck)
                 {
-                    if (sw.direction.x < 0)
+                    if (swipe.direction.x < 0)
                     {
                         GotoNextTruck();
                     }
@@ -1164,7 +1164,7 @@ public class GameModeMainMenu : GameModeBase
                 }
                 else if (state == GameModeMainMenuState.Level)
                 {
-                    if (sw.direction.x < 0)
+                    if (swipe.direction.x < 0)
                     {
                         GotoNextLevel();
                     }
@@ -1175,7 +1175,7 @@ public class GameModeMainMenu : GameModeBase
                 }
                 else if (state == GameModeMainMenuState.Championship)
                 {
-                    if (sw.direction.x < 0)
+                    if (swipe.direction.x < 0)
                     {
                         GotoNextChampionship();
                     }
@@ -1382,16 +1382,16 @@ public class GameModeMainMenu : GameModeBase
 
     void UpdateHorsePower()
     {
-        int max;
-        int truck;
+        int maxHorsePower;
+        int horsePower;
 
-        Database.FindTruckHorsePower(truckList[selectedTruck.Value], out truck);
-        Database.FindTruckHorsePower(truckList[selectedTruck.Value], 4, out max);
+        Database.FindTruckHorsePower(truckList[selectedTruck.Value], out horsePower);
+        Database.FindTruckHorsePower(truckList[selectedTruck.Value], 4, out maxHorsePower);
 
         // The bar is the truck's horsepower over the value returned for the same truck with 4
         // passed in. For example, 300 / 600 fills it to 0.5.
-        MainMenu.Instance.horsePower.Value = (float)truck / (float)max;
-        MainMenu.Instance.power.SetNumber(truck);
+        MainMenu.Instance.horsePower.Value = (float)horsePower / (float)maxHorsePower;
+        MainMenu.Instance.power.SetNumber(horsePower);
     }
 
     public void TruckLoaded(CarController truck, int id)
