@@ -204,7 +204,7 @@ public class GameModeChampionship : GameModeBase
                     playerPos = pos;
                 }
             }
-            int headCount = 0;
+            int trophySlot = 0;
             foreach (UITrophy trophy in this.progress.trophies)
             {
                 trophy.gameObject.SetActive(false);
@@ -212,9 +212,9 @@ public class GameModeChampionship : GameModeBase
             // One trophy slot is filled per progress event, in order.
             foreach (int evt in championshipProgress.events)
             {
-                this.progress.trophies[headCount].Set(evt);
-                this.progress.trophies[headCount].gameObject.SetActive(true);
-                headCount++;
+                this.progress.trophies[trophySlot].Set(evt);
+                this.progress.trophies[trophySlot].gameObject.SetActive(true);
+                trophySlot++;
             }
 
             // Cash is added and saved once, scaled by the multiplier. SetCash gets the unscaled
