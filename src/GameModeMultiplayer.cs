@@ -612,7 +612,7 @@ public class GameModeMultiplayer : GameModeBase
 		// names from a previous level do not show.
 		for (x = positionScreen.item.Count - 1; x >= 0; x--) {
 			if (x < orderedPlayers.Length) {
-				positionScreen.item [x].position.Text = ((float)(x + 1)).ToOrdinal ();
+				positionScreen.item [x].position.Text = (x + 1).ToOrdinal ();
 				if (orderedPlayers [x].me) {
 					positionScreen.item [x].score.Text = "YOU";
 					myPos = x;
