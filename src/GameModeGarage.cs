@@ -63,10 +63,10 @@ public class GameModeFreestyle : GameModeBase {
 		Database.Level(level, out levelInfo);
 		LevelInfo.Current = levelInfo;
 		
-		TruckInfo truck;
-		Database.Truck(Database.Profile.truck, out truck);
+		TruckInfo t;
+		Database.Truck(Database.Profile.truck, out t);
 		// Requests 11 rivals for the player's truck, matching the 12-slot standings.
-		Database.Trucks(11, true, truck, out competitors);
+		Database.Trucks(11, true, t, out competitors);
 		Database.SetDifficulties(ref competitors);			
 		skipCameraPan = cameraPan;
 		ChampionshipInfo.Current = null;
