@@ -17,7 +17,7 @@ public class GameModeMainMenu : GameModeBase
     lint selectedLevel;
     LevelDisplay currentDisplayLevel;
 
-    GameObject list;
+    GameObject pivot;
     public CameraPivotChampionship championshipPivot;
     public Vector3 cameraRotatePosition;
     public Quaternion cameraRotateRotation;
@@ -259,10 +259,10 @@ public class GameModeMainMenu : GameModeBase
 
         // This empty object is the pivot the menu camera orbits and the point trucks are placed
         // at. Close clears the cameras that belong to it.
-        list = new GameObject("TARGET");
-        list.transform.position = new Vector3(-25.97f, -0.3f, -4.19f);
+        pivot = new GameObject("TARGET");
+        pivot.transform.position = new Vector3(-25.97f, -0.3f, -4.19f);
 
-        cameraRotate = (CameraRotate)Generator.Cameras.CreateRotate("ui_truck_camera", list, list.transform, 10f);
+        cameraRotate = (CameraRotate)Generator.Cameras.CreateRotate("ui_truck_camera", pivot, pivot.transform, 10f);
         cameraRotate.idealYAngle = 4;
         cameraRotate.useIdealYAngle = true;
         cameraRotate.defaultFov = 33f;
@@ -349,14 +349,14 @@ public class GameModeMainMenu : GameModeBase
     {
         if (PlayerPrefs.GetInt("GRIM_DEAL", 0) == 0)
         {
-            var k = Resources.Load<Texture2D>("Assets/Textures/GrimImage");
+            var grimImage = Resources.Load<Texture2D>("Assets/Textures/GrimImage");
 
             GenericStoreProduct truckProd;
             // The GRIM prompt needs store info for TRUCK_59, and none of IAP 70, 51 and 52 owned.
             if (Store.GetProductInfo(Store.PRODUCT_ID.TRUCK_59, out truckProd) && !Database.GetIAPAvailable(70) && !Database.GetIAPAvailable(51) && !Database.GetIAPAvailable(52))
             {
                 Generator.UI.Confirm(StarterPack,
-            string.Format("Get GRIM for {0}!", truckProd.formattedPrice), k, "[#00FF00]Buy", "[#808080]No");
+            string.Format("Get GRIM for {0}!", truckProd.formattedPrice), grimImage, "[#00FF00]Buy", "[#808080]No");
 
             }
         }
@@ -938,11 +938,11 @@ public class GameModeMainMenu : GameModeBase
             MainMenu.Instance.stat_points.Text = "0"; ;
         }
 
-        GameEntities.DragResult dragsSore;
+        GameEntities.DragResult dragScore;
 
-        if (Database.GetDragScore(levelList[selectedLevel.Value].OID, out dragsSore))
+        if (Database.GetDragScore(levelList[selectedLevel.Value].OID, out dragScore))
         {
-            MainMenu.Instance.stat_time.Text = TimeHelperS.SSmmmDot(dragsSore.Total);
+            MainMenu.Instance.stat_time.Text = TimeHelperS.SSmmmDot(dragScore.Total);
         }
         else
         {
@@ -1032,7 +1032,7 @@ public class GameModeMainMenu : GameModeBase
         GameModeMachine.Instance.StopCoroutine(removeAdsLoop);
 
         UINews.Cancel();
-        Generator.Cameras.ClearAllFromOwner(list);
+        Generator.Cameras.ClearAllFromOwner(pivot);
         Generator.Trucks.ClearAll();
         Generator.Objects.ClearAllFromType("display_level");
         Generator.Objects.ClearAllFromType("GameModeMainMenu");
@@ -1141,11 +1141,11 @@ public class GameModeMainMenu : GameModeBase
         }
     }
 
-    void OnSwipe(SwipeInfo sw)
+    void OnSwipe(SwipeInfo swipe)
     {
         // A swipe counts only if it is faster than 500 and more than 1 second has passed since the
         // last accepted swipe. A swipe toward negative x (leftward) moves to the next item.
-        if (Time.time - lastSwipe > 1.0f && sw.speed > 500)
+        if (Time.time - lastSwipe > 1.0f && swipe.speed > 500)
         {
             // Swipes are ignored while any of these overlay menus is open, so paging never happens
             // behind a dialog.
@@ -1153,7 +1153,7 @@ public class GameModeMainMenu : GameModeBase
             {
                 if (state == GameModeMainMenuState.Truck)
                 {
-                    if (sw.direction.x < 0)
+                    if (swipe.direction.x < 0)
                     {
                         GotoNextTruck();
                     }
@@ -1164,7 +1164,7 @@ public class GameModeMainMenu : GameModeBase
                 }
                 else if (state == GameModeMainMenuState.Level)
                 {
-                    if (sw.direction.x < 0)
+                    if (swipe.direction.x < 0)
                     {
                         GotoNextLevel();
                     }
@@ -1175,7 +1175,7 @@ public class GameModeMainMenu : GameModeBase
                 }
                 else if (state == GameModeMainMenuState.Championship)
                 {
-                    if (sw.direction.x < 0)
+                    if (swipe.direction.x < 0)
                     {
                         GotoNextChampionship();
                     }
@@ -1282,12 +1282,12 @@ public class GameModeMainMenu : GameModeBase
                 // from 2 to 3 starts the new truck 10 units to the camera's right, and going from
                 // 3 to 2 starts it 10 units to the left. For an equal index with force set,
                 // Mathf.Sign(0) returns 1 in Unity, so it enters from the right.
-                Generator.Trucks.Create("truck_list_selection_" + index.ToString(), truckList[index], list.transform.position + cameraRotate.transform.right * Mathf.Sign(index - selectedTruck.Value) * 10.0f, list.transform.rotation, TruckLoaded, index);
+                Generator.Trucks.Create("truck_list_selection_" + index.ToString(), truckList[index], pivot.transform.position + cameraRotate.transform.right * Mathf.Sign(index - selectedTruck.Value) * 10.0f, pivot.transform.rotation, TruckLoaded, index);
             }
             else
             {
                 Generator.Trucks.ClearAll();
-                Generator.Trucks.Create("truck_list_selection_" + index.ToString(), truckList[index], list.transform.position + cameraRotate.transform.right *  Mathf.Sign(index - selectedTruck.Value) * 10.0f, list.transform.rotation, TruckLoaded, index);
+                Generator.Trucks.Create("truck_list_selection_" + index.ToString(), truckList[index], pivot.transform.position + cameraRotate.transform.right *  Mathf.Sign(index - selectedTruck.Value) * 10.0f, pivot.transform.rotation, TruckLoaded, index);
             }
             // previousValue records the index that was showing before this change.
             previousValue = selectedTruck.Value;
@@ -1382,16 +1382,16 @@ public class GameModeMainMenu : GameModeBase
 
     void UpdateHorsePower()
     {
-        int max;
-        int truck;
+        int maxHorsePower;
+        int horsePower;
 
-        Database.FindTruckHorsePower(truckList[selectedTruck.Value], out truck);
-        Database.FindTruckHorsePower(truckList[selectedTruck.Value], 4, out max);
+        Database.FindTruckHorsePower(truckList[selectedTruck.Value], out horsePower);
+        Database.FindTruckHorsePower(truckList[selectedTruck.Value], 4, out maxHorsePower);
 
         // The bar is the truck's horsepower over the value returned for the same truck with 4
         // passed in. For example, 300 / 600 fills it to 0.5.
-        MainMenu.Instance.horsePower.Value = (float)truck / (float)max;
-        MainMenu.Instance.power.SetNumber(truck);
+        MainMenu.Instance.horsePower.Value = (float)horsePower / (float)maxHorsePower;
+        MainMenu.Instance.power.SetNumber(horsePower);
     }
 
     public void TruckLoaded(CarController truck, int id)

@@ -51,9 +51,9 @@ using SD.Tools.Algorithmia.Timers;
         public GameModePractice(int level, bool cameraPan)
         {
 
-            LevelInfo l;
-            Database.Level(level, out l);
-            LevelInfo.Current = l;
+            LevelInfo levelInfo;
+            Database.Level(level, out levelInfo);
+            LevelInfo.Current = levelInfo;
 
             TruckInfo trk;
             Database.Truck(Database.Profile.truck, out trk);
@@ -80,10 +80,10 @@ using SD.Tools.Algorithmia.Timers;
         /// freestyle start instead of being created again. Either path ends in TruckLoaded, with id
         /// 0 for the reused truck.
         /// </summary>
-        public void LevelLoaded(Level l, int id)
+        public void LevelLoaded(Level level, int id)
         {
-            loadedLevel = l;
-            l.Initialise(EventInfoType.Freestyle,false);
+            loadedLevel = level;
+            level.Initialise(EventInfoType.Freestyle,false);
             
             if (!Generator.Trucks.PlayerTruck)
                 Generator.Trucks.Create("player", player, loadedLevel.FreestyleStartPosition.position, Quaternion.Euler(0, loadedLevel.FreestyleStartPosition.rotation.eulerAngles.y, 0), TruckLoaded);
@@ -188,8 +188,7 @@ using SD.Tools.Algorithmia.Timers;
 
             Generator.Levels.Create(LevelInfo.Current.prefab, "GameModePractice", Vector3.zero, Quaternion.identity, LevelLoaded, 1);
 
-            var uibutton = Generator.UI.CreateImmediate("ui_button_drive", "ui_button_drive", "ui_button_drive");
-            uibutton.GetComponent<Menu>().Visibility = false;
+            Generator.UI.CreateImmediate("ui_button_drive", "ui_button_drive", "ui_button_drive").GetComponent<Menu>().Visibility = false;
             UIButtonDrive.Instance.ButtonPause.SetInputDelegate(PauseDelegate);
             UIButtonDrive.Instance.Mode(GetType());
             UIManager.instance.SetMouseTouchPtrListener(InputDelegate);
