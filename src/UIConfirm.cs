@@ -214,9 +214,9 @@ public class UIConfirm : Menu
 	/// </summary>
 	protected override void OnEscapeKey()
 	{
-		POINTER_INFO obj = new POINTER_INFO();
-		obj.evt = POINTER_INFO.INPUT_EVENT.TAP;
-		obj.targetObj = this.btnCancel;
-		this.Select(ref obj);
+		POINTER_INFO ptr = new POINTER_INFO();
+		ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
+		ptr.targetObj = this.btnCancel;
+		this.Select(ref ptr);
 	}
 }

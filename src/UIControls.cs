@@ -326,8 +326,8 @@ public class UIControls : Menu
 	
 	protected override void OnEscapeKey()
 	{
-		POINTER_INFO obj = new POINTER_INFO();
-		obj.evt = POINTER_INFO.INPUT_EVENT.TAP;
-		InputDelegateBack(ref obj);
+		POINTER_INFO ptr = new POINTER_INFO();
+		ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
+		InputDelegateBack(ref ptr);
 	}
 }

@@ -197,11 +197,11 @@ public class UINews : Menu
 
 	protected override void OnEscapeKey()
 	{
-		POINTER_INFO pOINTERINFO = new POINTER_INFO()
+		POINTER_INFO ptr = new POINTER_INFO()
 		{
 			evt = POINTER_INFO.INPUT_EVENT.TAP
 		};
-		this.InputDelegateBack(ref pOINTERINFO);
+		this.InputDelegateBack(ref ptr);
 	}
 
 	public override void OnUpdateLanguage()

@@ -201,11 +201,11 @@ public class UIPause : Menu
 
 	protected override void OnEscapeKey()
 	{
-		POINTER_INFO pOINTERINFO = new POINTER_INFO()
+		POINTER_INFO ptr = new POINTER_INFO()
 		{
 			evt = POINTER_INFO.INPUT_EVENT.TAP
 		};
-		this.ResumeInputDelegate(ref pOINTERINFO);
+		this.ResumeInputDelegate(ref ptr);
 	}
 
 	public void ResumeInputDelegate(ref POINTER_INFO ptr)
