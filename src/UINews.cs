@@ -97,12 +97,12 @@ public class UINews : Menu
 
 	private IEnumerator GetImage()
 	{
-		WWW wWW = new WWW(this.imagePath);
-		yield return wWW;
+		WWW www = new WWW(this.imagePath);
+		yield return www;
 		// The texture is sized from the download, and gotTexture stays false if the result is
 		// bogus, so a later LoadImage can try again.
-		this.newTexture = new Texture2D(wWW.texture.width, wWW.texture.height, TextureFormat.ARGB32, false);
-		wWW.LoadImageIntoTexture(this.newTexture);
+		this.newTexture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.ARGB32, false);
+		www.LoadImageIntoTexture(this.newTexture);
 		if (!this.newTexture.isBogus())
 		{
 			this.gotTexture = true;
