@@ -197,15 +197,15 @@ public class UIConfirm : Menu
 	/// </summary>
 	public static void LevelUnlocked(int level, System.Action del)
 	{
-		GameEntities.LevelInfo l = null;
-		Database.Level(level, out l);
+		GameEntities.LevelInfo levelInfo = null;
+		Database.Level(level, out levelInfo);
 		
-		if (l != null)
+		if (levelInfo != null)
 		{
-			Texture2D t = (Texture2D)Resources.Load("Assets/Levels/" + Generator.UI.ScreenshotPath() + "/screenshot" + "_" + l.prefab);
+			Texture2D screenshot = (Texture2D)Resources.Load("Assets/Levels/" + Generator.UI.ScreenshotPath() + "/screenshot" + "_" + levelInfo.prefab);
 			
-			if (t != null)
-            	Generator.UI.Confirm(del, Language.Translate("Level " + level ) + " " + Language.Translate("Unlocked") + "!", t, Vector2.zero, "OK");
+			if (screenshot != null)
+            	Generator.UI.Confirm(del, Language.Translate("Level " + level ) + " " + Language.Translate("Unlocked") + "!", screenshot, Vector2.zero, "OK");
 		}
 	}
 	
