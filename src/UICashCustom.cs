@@ -17,7 +17,7 @@ public class UICashCustom : MonoBehaviour
 	public UICashFinished cashFinished;
 	private SpriteText cash;
 	private float animateSpeed;
-	private Vector3 p;
+	private Vector3 originalPosition;
 
 	int initialAmount = 0;
 	float lerp = 0f;
@@ -26,7 +26,7 @@ public class UICashCustom : MonoBehaviour
 	void Awake()
 	{
 		cash = GetComponent<SpriteText>();
-		p = transform.position;
+		originalPosition = transform.position;
 		
 		cash.Text = string.Format("{0:$#,##0}", 0);		
 	}
@@ -71,7 +71,7 @@ public class UICashCustom : MonoBehaviour
 	
 	public void Error()
 	{
-		transform.position = p;
+		transform.position = originalPosition;
 		Crash.Do(this.gameObject, new Vector3(0.1f, 0.1f, 0.1f), 0.5f, 0f, null, null);
 	}
 

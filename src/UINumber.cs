@@ -21,7 +21,7 @@ public class UINumber : MonoBehaviour
 
 	private float animateSpeed;
 
-	private Vector3 p;
+	private Vector3 originalPosition;
 
 	public int Number
 	{
@@ -44,12 +44,12 @@ public class UINumber : MonoBehaviour
 	private void Awake()
 	{
 		this.number = base.GetComponent<SpriteText>();
-		this.p = base.transform.position;
+		this.originalPosition = base.transform.position;
 	}
 
 	public void Error()
 	{
-		base.transform.position = this.p;
+		base.transform.position = this.originalPosition;
 		Crash.Do(base.gameObject, new Vector3(0.1f, 0.1f, 0.1f), 0.5f, 0f, null, null);
 	}
 
