@@ -67,7 +67,7 @@ public class UINumber : MonoBehaviour
 	{
 		if (this.numberAnimated != this.lastUpdate)
 		{
-			this.number.Text = Mathf.RoundToInt((float)this.numberAnimated).ToString();
+			this.number.Text = Mathf.RoundToInt(this.numberAnimated).ToString();
 			this.lastUpdate = this.numberAnimated;
 		}
 		if (this.numberAnimated != this.target)
@@ -77,11 +77,11 @@ public class UINumber : MonoBehaviour
 				this.changed = true;
 				// The speed is set so the count takes about 0.2 s; for example, a gap of 100 gives
 				// 500 units per second.
-				this.animateSpeed = (float)(Mathf.Abs(this.target - this.numberAnimated) * 5);
+				this.animateSpeed = Mathf.Abs(this.target - this.numberAnimated) * 5;
 			}
 			// The step is rounded up to a whole unit, so a step smaller than 1 per frame still makes
 			// progress through the int cast.
-			this.numberAnimated = (int)Mathf.MoveTowards((float)this.numberAnimated, (float)this.target, Mathf.CeilToInt(Time.deltaTime * this.animateSpeed));
+			this.numberAnimated = (int)Mathf.MoveTowards(this.numberAnimated, this.target, Mathf.CeilToInt(Time.deltaTime * this.animateSpeed));
 			return;
 		}
 		// raised is never reset, so the finished callback fires only once in this component's
