@@ -28,8 +28,8 @@ public class UITest : MonoBehaviour {
 			}
 			
 			if(colliders.Size > 0) {
-				bool hello = true;
-				while (hello) {
+				bool searching = true;
+				while (searching) {
 					ColliderDistance collider = colliders.Next();
 					if(!recent.Contains(collider.collider)) {
 						int id = TouchManager.Instance.BeginTouch(
@@ -40,7 +40,7 @@ public class UITest : MonoBehaviour {
 						// about 0.05 s and is seen as a tap.
 						yield return new WaitForSeconds(0.05f);
 						TouchManager.Instance.EndTouch(id);
-						hello = false;
+						searching = false;
 						// The collider is never tapped again, because recent is only ever added
 						// to.
 						recent.Add(collider.collider);
