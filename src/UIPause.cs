@@ -103,12 +103,12 @@ public class UIPause : Menu
 	{
 		// Finds the current Pausable objects each time, so objects created after the pause also
 		// receive OnUnpause.
-		Pausable[] array = (Pausable[])UnityEngine.Object.FindObjectsOfType(typeof(Pausable));
+		Pausable[] pausables = (Pausable[])UnityEngine.Object.FindObjectsOfType(typeof(Pausable));
 		if (!val)
 		{
 			this.Visibility = false;
 			GameModeMachine.Pause(false);
-			foreach (Pausable pausable in array)
+			foreach (Pausable pausable in pausables)
 			{
 				pausable.OnUnpause();
 			}
@@ -120,7 +120,7 @@ public class UIPause : Menu
 				this.Visibility = true;
 			}
 			GameModeMachine.Pause(true);
-			foreach (Pausable pausable in array)
+			foreach (Pausable pausable in pausables)
 			{
 				pausable.OnPause();
 			}
