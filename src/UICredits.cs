@@ -12,8 +12,7 @@ public class UICredits : MonoBehaviour
 	
 	void Awake()
 	{
-		UIListItemContainer[] inp = GetComponentsInChildren<UIListItemContainer>();
-		foreach (UIListItemContainer credit in inp)
+		foreach (UIListItemContainer credit in GetComponentsInChildren<UIListItemContainer>())
 		{
 			list.AddItem(credit);
 		}
