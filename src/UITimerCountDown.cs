@@ -172,9 +172,7 @@ public class UITimerCountDown : UITimer
 				}
 				else
 				{
-					string text = TimeHelperS.MMSS(currentTime);
-					
-					timerText.Text = text;
+					timerText.Text = TimeHelperS.MMSS(currentTime);
 				}
 			}
 			
