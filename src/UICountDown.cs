@@ -24,7 +24,7 @@
 	   /// <summary>
 	   /// Spritetext para exibir o tempo.
 	   /// </summary>
-	   protected SpriteText spa = new SpriteText();
+	   protected SpriteText timeText = new SpriteText();
 	   /// <summary>
 	   /// Ação que é chamada quando o timer zera.
 	   /// </summary>
@@ -69,16 +69,16 @@
 	       Instance = ((GameObject)Instantiate(Resources.Load("Assets/UI_ALL/ui_countdown", typeof(GameObject)))).GetComponent<UICountDown>();
 	       Instance.transform.GetComponent<EZScreenPlacement>().relativeTo.horizontal = changeAlign;
 	       Instance.transform.GetComponent<EZScreenPlacement>().relativeTo.vertical = changeVertAlign;
-	       Instance.spa = Instance.transform.GetComponent<SpriteText>();
+	       Instance.timeText = Instance.transform.GetComponent<SpriteText>();
 
 	       if (changeAlign == EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_LEFT)
-	           Instance.spa.anchor = SpriteText.Anchor_Pos.Middle_Left;
+	           Instance.timeText.anchor = SpriteText.Anchor_Pos.Middle_Left;
 
 	       if(changeVertAlign == EZScreenPlacement.VERTICAL_ALIGN.SCREEN_BOTTOM)
 	       {
 	           // A bottom alignment anchors the text at its lower edge (its middle when centred,
 	           // else its left) and lifts it by 10 screen units.
-	           Instance.spa.anchor = changeAlign == EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_CENTER ? SpriteText.Anchor_Pos.Lower_Center : SpriteText.Anchor_Pos.Lower_Left;
+	           Instance.timeText.anchor = changeAlign == EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_CENTER ? SpriteText.Anchor_Pos.Lower_Center : SpriteText.Anchor_Pos.Lower_Left;
 	           Instance.gameObject.GetComponent<EZScreenPlacement>().screenPos.y += 10f;
 	       }
 	         
@@ -158,7 +158,7 @@
                    Destroy(gameObject);
                }
                else
-                   spa.Text = Convert.ToInt32((startTime + timeCount) - Time.time).ToString();
+                   timeText.Text = Convert.ToInt32((startTime + timeCount) - Time.time).ToString();
            }
 	   }
 	}
