@@ -115,8 +115,8 @@ public class UIMultiplayerSetup : Menu
 	{
 		// Scales with the screen aspect ratio; for example, an orthographic size of 5 on a 16:9
 		// screen gives 5 / 2 * 1.78 = 4.44, and depth is half of that.
-		float orthographicSize = UICameraOrtho.Instance.camera.orthographicSize / 2f * ((float)Screen.width / (float)Screen.height);
-		this.background.transform.localScale = new Vector3(orthographicSize, 1f, orthographicSize * 0.5f);
+		float width = UICameraOrtho.Instance.camera.orthographicSize / 2f * ((float)Screen.width / (float)Screen.height);
+		this.background.transform.localScale = new Vector3(width, 1f, width * 0.5f);
 	}
 
 	/// <summary>
