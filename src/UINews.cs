@@ -97,12 +97,12 @@ public class UINews : Menu
 
 	private IEnumerator GetImage()
 	{
-		WWW wWW = new WWW(this.imagePath);
-		yield return wWW;
+		WWW www = new WWW(this.imagePath);
+		yield return www;
 		// The texture is sized from the download, and gotTexture stays false if the result is
 		// bogus, so a later LoadImage can try again.
-		this.newTexture = new Texture2D(wWW.texture.width, wWW.texture.height, TextureFormat.ARGB32, false);
-		wWW.LoadImageIntoTexture(this.newTexture);
+		this.newTexture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.ARGB32, false);
+		www.LoadImageIntoTexture(this.newTexture);
 		if (!this.newTexture.isBogus())
 		{
 			this.gotTexture = true;
@@ -197,11 +197,11 @@ public class UINews : Menu
 
 	protected override void OnEscapeKey()
 	{
-		POINTER_INFO pOINTERINFO = new POINTER_INFO()
+		POINTER_INFO ptr = new POINTER_INFO()
 		{
 			evt = POINTER_INFO.INPUT_EVENT.TAP
 		};
-		this.InputDelegateBack(ref pOINTERINFO);
+		this.InputDelegateBack(ref ptr);
 	}
 
 	public override void OnUpdateLanguage()
