@@ -7,9 +7,9 @@ using UnityEngine;
     public class CameraContainer
     {
 
-        public CameraContainer(Object obj, CameraBase camera, string name, bool playerCanUse)
+        public CameraContainer(Object owner, CameraBase camera, string name, bool playerCanUse)
         {
-            Owner = obj;
+            Owner = owner;
             Camera = camera;
             Name = name;
             PlayerCanUse = playerCanUse;
