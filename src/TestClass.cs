@@ -8,9 +8,9 @@ public class TestClass
     {
         System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace(true);
 
-        foreach (var keep in stackTrace.GetFrames())
+        foreach (var frame in stackTrace.GetFrames())
         {
-           Debug.LogError(keep.GetFileName() + ", " + keep.GetMethod() + ", " + keep.GetFileLineNumber() + ", " + keep.GetFileColumnNumber());
+           Debug.LogError(frame.GetFileName() + ", " + frame.GetMethod() + ", " + frame.GetFileLineNumber() + ", " + frame.GetFileColumnNumber());
         }
     }
 }
