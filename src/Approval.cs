@@ -67,9 +67,9 @@ public class Approval : MonoBehaviour
             // Clearing first keeps only one truck in the scene.
             Generator.Trucks.ClearAll();
             var truck = Generator.Trucks.Create("truck", trucks[selectedTruck.Value], transform.position, transform.rotation, null, 0);
-            UpgradeInfo[] u;
-            Database.Upgrades((int)upgradeIndex, out u);
-            truck.TruckUpgrades.Initialise(true, u);
+            UpgradeInfo[] upgrades;
+            Database.Upgrades((int)upgradeIndex, out upgrades);
+            truck.TruckUpgrades.Initialise(true, upgrades);
             truck.purchaseRope.gameObject.SetActive(false);
             loadTruck = false;
         }

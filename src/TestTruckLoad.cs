@@ -16,9 +16,9 @@ public class TestTruckLoad : MonoBehaviour
         {
             sel.Next();
             Generator.Trucks.ClearAll();
-            GameEntities.TruckInfo ti;
-            Database.Truck(sel.Value, out ti);
-            Generator.Trucks.Create("truck", ti, Vector3.one, Quaternion.identity);
+            GameEntities.TruckInfo truckInfo;
+            Database.Truck(sel.Value, out truckInfo);
+            Generator.Trucks.Create("truck", truckInfo, Vector3.one, Quaternion.identity);
         }
 
         if (Input.GetKeyUp(KeyCode.U))
