@@ -15,9 +15,9 @@ public class TankTracks : MonoBehaviour
 
         if (body != null)
         {
-            float distance = transform.InverseTransformDirection(body.velocity).z;
+            float forwardSpeed = transform.InverseTransformDirection(body.velocity).z;
 
-            position.x += distance * 0.025f * Time.deltaTime;
+            position.x += forwardSpeed * 0.025f * Time.deltaTime;
 
             tracks.material.SetTextureOffset("_MainTex", position);
         }
