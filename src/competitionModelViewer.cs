@@ -60,8 +60,6 @@ public class CompetitionModelViewer : MonoBehaviour {
 
     private void updateChassis()
     {
-        Color col;
-
         // Channels map 0..255 onto 0..1, e.g. 128 gives about 0.502.
         float rr = r == 0 ? 0 : r / 255f;
         float gg = g == 0 ? 0 : g / 255f;
@@ -69,7 +67,6 @@ public class CompetitionModelViewer : MonoBehaviour {
 
         Debug.Log(rr);
 
-        col = new Color(rr, gg, bb);
-        this.chassisMaterial.SetColor("_Color", col);
+        this.chassisMaterial.SetColor("_Color", new Color(rr, gg, bb));
     }
 }
