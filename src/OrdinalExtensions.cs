@@ -18,9 +18,4 @@ public static class OrdinalExtensions
 		}
 		return number + suffix;
 	}
-
-	public static string ToOrdinal(this float number)
-	{
-		return ((int)number).ToOrdinal();
-	}
 }
